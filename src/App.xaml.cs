@@ -61,6 +61,19 @@ namespace EllaVan
                 return;
             }
 
+            // Stored JIT profiles of earlier starts speed up this one.
+            if (!PerfLog.JitProfileDisabled())
+            {
+                try
+                {
+                    string dataDir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EllaVan");
+                    Directory.CreateDirectory(dataDir);
+                    System.Runtime.ProfileOptimization.SetProfileRoot(dataDir);
+                    System.Runtime.ProfileOptimization.StartProfile("Startup.profile");
+                }
+                catch { }
+            }
+
             // Both tasks start before settings load, so network and engine work run in parallel
             // with the rest of startup.
             ManifestTask = Task.Run(() => AppUpdater.FetchManifestAsync());

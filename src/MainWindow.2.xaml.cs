@@ -546,15 +546,6 @@ namespace EllaVan
             }
         }
 
-        private void ApplyNavVisibilityFromSettings()
-        {
-            // Each navigation button stays visible unless its setting is explicitly false.
-            SetVis(NavMusicButton, AppSettings.GetBool("NavMusic", true));
-            SetVis(NavArtistsButton, AppSettings.GetBool("NavArtists", true));
-            SetVis(NavAlbumsButton, AppSettings.GetBool("NavAlbums", true));
-            SetVis(NavGenresButton, AppSettings.GetBool("NavGenres", true));
-        }
-
         private static void SetVis(UIElement el, bool visible)
         {
             if (el == null)
@@ -674,8 +665,9 @@ namespace EllaVan
         }
 
         /// <summary>
-        /// Returns silently for a blank path, a missing file or a non-audio file, and swallows any
-        /// exception, so a bad argument never disturbs the window.
+        /// Returns silently for a blank path or a missing file, opens an image or video in the
+        /// preview, notes any other file in the crash log, and swallows any exception, so a bad
+        /// argument never disturbs the window.
         /// </summary>
         public void OpenFileExternally(string filePath)
         {
@@ -691,6 +683,8 @@ namespace EllaVan
                 }
                 if (!IsAudioFile(filePath))
                 {
+                    if (IsExternalImageOrVideo(filePath)) OpenExternalPreview(filePath);
+                    else CrashLog.Note("Ignored external file: " + filePath);
                     return;
                 }
                 // The window is restored before Activate so it comes to the front at normal size.
@@ -863,14 +857,14 @@ namespace EllaVan
             dlg.ShowDialog();
         }
 
-        private static string GetPlaylistsDirectory()
+        internal static string GetPlaylistsDirectory()
         {
             string appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             // Playlists live in a Playlists folder under the roaming application-data directory.
             return System.IO.Path.Combine(appData, "EllaVan", "Playlists");
         }
 
-        private static void SaveM3u(string path, IEnumerable<string> files)
+        internal static void SaveM3u(string path, IEnumerable<string> files)
         {
             var sb = new StringBuilder();
             // Output is an #EXTM3U header followed by one path per line, LF line endings and no
@@ -1035,6 +1029,7 @@ namespace EllaVan
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
+            SaveWindowPlacement();
             try
             {
                 if (_uiTimer != null)

@@ -43,6 +43,12 @@ namespace EllaVan
         // Limitiert parallele Disk-Ladevorgaenge fuer Cover.
         private static readonly SemaphoreSlim _coverLoadGate = new SemaphoreSlim(2, 2);
         private const int CoverCacheCapacity = 200;
+        // Decode widths of covers: the now-playing picture and album grid, and the list thumbnails.
+        private const int CoverLargePx = 300;
+        private const int CoverThumbPx = 96;
+        // Cover keys whose load is running, with the items waiting for it, and keys known to have none.
+        private readonly Dictionary<string, List<MediaItem>> _pendingCovers = new Dictionary<string, List<MediaItem>>();
+        private readonly HashSet<string> _noCover = new HashSet<string>();
 
         private LibVLC _libVlc;
         private LibVLCSharp.Shared.MediaPlayer _mediaPlayer;
@@ -55,6 +61,21 @@ namespace EllaVan
         private int _currentIndex = -1;
         private bool _isDraggingSeek;
         private readonly List<MediaItem> _libraryItems = new List<MediaItem>();
+        private readonly Dictionary<string, MediaItem> _itemByPath = new Dictionary<string, MediaItem>(StringComparer.OrdinalIgnoreCase);
+        private readonly HashSet<string> _playlistSet = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+        private MediaItem _playingItem;
+        private int _durationFillRunning;
+        private int _queueCount;
+        private List<int> _shuffleOrder;
+        private DispatcherTimer _searchDebounce;
+        // Drill-in of the category views: the row's MediaType ("Interpret", "Album", "Genre") and Title.
+        private string _drillKind;
+        private string _drillValue;
+        internal bool _burning;
+        // LibVLC calls run in order on _vlcThread; _playRequest numbers the play requests.
+        private readonly System.Collections.Concurrent.BlockingCollection<Action> _vlcQueue = new System.Collections.Concurrent.BlockingCollection<Action>();
+        private Thread _vlcThread;
+        private int _playRequest;
 
         // WICHTIG: Fast wie alter Code, Dateien aus mehreren Bibliotheken zusammenfuehren.
         private readonly string[] _audioExtensions = { ".mp3", ".flac", ".wav", ".m4a", ".aac" };
@@ -126,6 +147,18 @@ namespace EllaVan
             public string Album { get; set; }
             public string Genre { get; set; }
             public bool IsCategoryItem { get; set; }
+            public bool IsPlaying { get; set; }
+            // Tracks of one album share one CoverKey and so one cover load; CoverPath is the file
+            // whose picture a category row shows.
+            public string CoverKey { get; set; }
+            public string CoverPath { get; set; }
+            public string CoverSource => string.IsNullOrWhiteSpace(CoverPath) ? FilePath : CoverPath;
+
+            public static string MakeCoverKey(string path, string album, string artist)
+            {
+                if (string.IsNullOrWhiteSpace(album) || album == I18n.T("unknown_album")) return path;
+                return (artist ?? "") + "\u0001" + album;
+            }
 
             public string PlaceholderGlyph
             {
@@ -146,129 +179,6 @@ namespace EllaVan
             public event PropertyChangedEventHandler PropertyChanged;
         }
 
-        private class BurnDriveInfo
-        {
-            public string Id { get; set; }
-            public string DisplayName { get; set; }
-
-            public override string ToString()
-            {
-                return DisplayName;
-            }
-        }
-
-        // Einfache Schluessel/Wert-Einstellungen (Werte Base64-kodiert) im AppData-Ordner
-        internal static class AppSettings
-        {
-            private static readonly string Dir = Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "EllaVan");
-            private static readonly string FilePath = Path.Combine(Dir, "settings.tsv");
-            private static readonly Dictionary<string, string> _values =
-                new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            private static readonly object _sync = new object();
-            private static bool _loaded;
-
-            public static void EnsureLoaded()
-            {
-                lock (_sync)
-                {
-                    if (_loaded) return;
-                    _loaded = true;
-                    try
-                    {
-                        if (!File.Exists(FilePath)) return;
-                        foreach (var line in File.ReadAllLines(FilePath))
-                        {
-                            if (string.IsNullOrEmpty(line)) continue;
-                            int sep = line.IndexOf('=');
-                            if (sep <= 0) continue;
-                            var key = line.Substring(0, sep);
-                            var encoded = line.Substring(sep + 1);
-                            try { _values[key] = Encoding.UTF8.GetString(Convert.FromBase64String(encoded)); }
-                            catch { }
-                        }
-                    }
-                    catch { }
-                }
-            }
-
-            public static void Save()
-            {
-                lock (_sync)
-                {
-                    try
-                    {
-                        Directory.CreateDirectory(Dir);
-                        var sb = new StringBuilder();
-                        foreach (var kv in _values)
-                        {
-                            sb.Append(kv.Key).Append('=')
-                              .Append(Convert.ToBase64String(Encoding.UTF8.GetBytes(kv.Value ?? string.Empty)))
-                              .Append('\n');
-                        }
-                        File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));
-                    }
-                    catch { }
-                }
-            }
-
-            public static string GetString(string key, string fallback)
-            {
-                EnsureLoaded();
-                string value;
-                return _values.TryGetValue(key, out value) ? value : fallback;
-            }
-
-            public static int GetInt(string key, int fallback)
-            {
-                var text = GetString(key, null);
-                int value;
-                if (text == null || !int.TryParse(text, out value)) return fallback;
-                return value;
-            }
-
-            public static bool GetBool(string key, bool fallback)
-            {
-                var text = GetString(key, null);
-                if (text == null) return fallback;
-                return text == "1" || string.Equals(text, "true", StringComparison.OrdinalIgnoreCase);
-            }
-
-            public static List<string> GetStringList(string key)
-            {
-                var text = GetString(key, null);
-                var list = new List<string>();
-                if (string.IsNullOrEmpty(text)) return list;
-                foreach (var part in text.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries))
-                {
-                    if (!string.IsNullOrWhiteSpace(part))
-                        list.Add(part);
-                }
-                return list;
-            }
-
-            public static void Set(string key, string value)
-            {
-                EnsureLoaded();
-                _values[key] = value ?? string.Empty;
-            }
-
-            public static void SetInt(string key, int value)
-            {
-                Set(key, value.ToString(CultureInfo.InvariantCulture));
-            }
-
-            public static void SetBool(string key, bool value)
-            {
-                Set(key, value ? "1" : "0");
-            }
-
-            public static void SetStringList(string key, IEnumerable<string> values)
-            {
-                Set(key, string.Join("|", values ?? new string[0]));
-            }
-        }
-
         public MainWindow()
         {
             InitializeComponent();
@@ -278,27 +188,17 @@ namespace EllaVan
             this.Opacity = 0;
             this.IsHitTestVisible = false;
 
+            RestoreWindowPlacement();
+
             try
             {
-                string baseDir = System.AppContext.BaseDirectory;
-                string vlcDir = System.IO.Path.Combine(baseDir, "libvlc", "win-x64");
-                if (System.IO.Directory.Exists(vlcDir))
-                    LibVLCSharp.Shared.Core.Initialize(vlcDir);
-                else
-                    LibVLCSharp.Shared.Core.Initialize();
-
-                _libVlc = new LibVLC(
-                    "--no-video-title-show",
-                    "--no-snapshot-preview",
-                    "--no-osd",
-                    "--no-stats",
-                    "--no-sub-autodetect-file",
-                    "--quiet",
-                    "--file-caching=300",
-                    "--network-caching=500"
-                );
-
-                _mediaPlayer = new LibVLCSharp.Shared.MediaPlayer(_libVlc);
+                // App started the engine on a background task at launch; it is built here only
+                // when that task is missing or failed.
+                VlcEngine engine = null;
+                try { engine = App.VlcTask?.Result; } catch { }
+                if (engine == null) engine = CreateVlcEngine();
+                _libVlc = engine.Lib;
+                _mediaPlayer = engine.Player;
                 if (VideoView != null) VideoView.MediaPlayer = _mediaPlayer;
                 if (PlaybackVideoView != null) PlaybackVideoView.MediaPlayer = _mediaPlayer;
 
@@ -317,6 +217,16 @@ namespace EllaVan
                     WpfMessageBoxButton.OK,
                     WpfMessageBoxImage.Warning);
             }
+
+            // Runs the queued LibVLC calls in order, off the UI thread.
+            _vlcThread = new Thread(() =>
+            {
+                foreach (var job in _vlcQueue.GetConsumingEnumerable())
+                {
+                    try { job(); } catch { }
+                }
+            }) { IsBackground = true, Name = "VLC" };
+            _vlcThread.Start();
             
             _uiTimer = new DispatcherTimer();
             _uiTimer.Interval = TimeSpan.FromMilliseconds(250);
@@ -341,7 +251,7 @@ namespace EllaVan
             if (_eqEnabled)
             {
                 int presetIndex = AppSettings.GetInt("EqPreset", 0);
-                try { _activeEqualizer = new Equalizer((uint)presetIndex); }
+                try { _activeEqualizer = EqTools.FromSettings(presetIndex, AppSettings.GetString("EqBands", "")); }
                 catch { _activeEqualizer = null; _eqEnabled = false; }
             }
             try { _mediaPlayer?.UnsetEqualizer(); } catch { }
@@ -360,6 +270,29 @@ namespace EllaVan
             this.ContentRendered += MainWindow_ContentRendered;
         }
 
+        internal static VlcEngine CreateVlcEngine()
+        {
+            string baseDir = System.AppContext.BaseDirectory;
+            string vlcDir = System.IO.Path.Combine(baseDir, "libvlc", "win-x64");
+            if (System.IO.Directory.Exists(vlcDir))
+                LibVLCSharp.Shared.Core.Initialize(vlcDir);
+            else
+                LibVLCSharp.Shared.Core.Initialize();
+
+            var libVlc = new LibVLC(
+                "--no-video-title-show",
+                "--no-snapshot-preview",
+                "--no-osd",
+                "--no-stats",
+                "--no-sub-autodetect-file",
+                "--quiet",
+                "--file-caching=300",
+                "--network-caching=500"
+            );
+
+            return new VlcEngine { Lib = libVlc, Player = new LibVLCSharp.Shared.MediaPlayer(libVlc) };
+        }
+
         private async void MainWindow_ContentRendered(object sender, EventArgs e)
         {
             this.ContentRendered -= MainWindow_ContentRendered;
@@ -369,7 +302,7 @@ namespace EllaVan
             if (AppSettings.GetBool("AutoScan", true))
             {
                 // Nicht blockierend — die Bibliothek laedt im Hintergrund ohne das Startup zu verzoegern.
-                _ = ScanDefaultLibrariesAsync();
+                ScanDefaultLibrariesAsync();
             }
 
             // Verzoegerung vor der Einblend-Animation.
@@ -575,283 +508,10 @@ namespace EllaVan
             Dispatcher.BeginInvoke((Action)PositionWindowBottomRight, System.Windows.Threading.DispatcherPriority.ApplicationIdle);
         }
 
-        private void ExitMiniPlayer()
-        {
-            if (!_isMiniPlayer) return;
-            _isMiniPlayer = false;
-
-            if (MiniPlayerView != null) MiniPlayerView.Visibility = Visibility.Collapsed;
-
-            // WICHTIG: Layout-Zeilen wiederherstellen (wie im XAML)
-            if (TopBarRow != null) TopBarRow.Height = new GridLength(52);
-            if (MenuBarRow != null) MenuBarRow.Height = new GridLength(36);
-            if (MainContentRow != null) MainContentRow.Height = new GridLength(1, GridUnitType.Star);
-            if (BottomBarRow != null) BottomBarRow.Height = new GridLength(170);
-
-            MinWidth = _normalMinWidth;
-            MinHeight = _normalMinHeight;
-            MaxWidth = _normalMaxWidth;
-            MaxHeight = _normalMaxHeight;
-            ResizeMode = _normalResizeMode;
-
-            Width = _normalWidth;
-            Height = _normalHeight;
-            Left = _normalLeft;
-            Top = _normalTop;
-            WindowState = _normalWindowState;
-            Topmost = _normalTopmost;
-        }
-
-        private void PositionWindowBottomRight()
-        {
-            var work = SystemParameters.WorkArea;
-            Left = work.Right - ActualWidth - 16;
-            Top = work.Bottom - ActualHeight - 16;
-        }
-
-        private void ShowBurnView()
-        {
-            _isBurnView = true;
-            if (BurnPanel != null) BurnPanel.Visibility = Visibility.Visible;
-            if (QueuePanel != null) QueuePanel.Visibility = Visibility.Collapsed;
-            if (BurnStatus != null && string.IsNullOrWhiteSpace(BurnStatus.Text)) BurnStatus.Text = "Bereit.";
-
-            // Brenner automatisch suchen falls noch nicht geschehen
-            if (RecorderCombo != null && RecorderCombo.Items.Count == 0)
-                ScanDiscRecorders();
-
-            RefreshBurnTrackList();
-        }
-
-        private void ShowQueueView()
-        {
-            _isBurnView = false;
-            if (BurnPanel != null) BurnPanel.Visibility = Visibility.Collapsed;
-            if (QueuePanel != null) QueuePanel.Visibility = Visibility.Visible;
-            UpdateQueueUI();
-        }
-
-        // WICHTIG: Fast wie alter Code, Warteschlange nach jedem Wechsel synchron halten
-        private void UpdateQueueUI()
-        {
-            var queueOnly = _libraryItems
-                .Where(x => x.MediaType == "Audio" || x.MediaType == "Video")
-                .ToList();
-
-            if (QueueList != null)
-            {
-                QueueList.ItemsSource = null;
-                QueueList.ItemsSource = queueOnly;
-            }
-
-            if (QueueStatusText != null)
-            {
-                if (_currentIndex >= 0 && _currentIndex < _libraryItems.Count)
-                    QueueStatusText.Text = "Aktuell: " + _libraryItems[_currentIndex].Title;
-                else
-                    QueueStatusText.Text = queueOnly.Count + " Titel in der Warteschlange.";
-            }
-        }
-
-        private void MinimizeButton_Click(object sender, RoutedEventArgs e)
-        {
-            WindowState = WindowState.Minimized;
-        }
-
-        private void KofiBtn_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("https://ko-fi.com/example") { UseShellExecute = true });
-            }
-            catch (Exception ex)
-            {
-                System.Windows.MessageBox.Show(
-                    this,
-                    "Konnte den Browser nicht öffnen:\n" + ex.Message,
-                    "Spenden",
-                    System.Windows.MessageBoxButton.OK,
-                    System.Windows.MessageBoxImage.Warning);
-            }
-        }
-
-        private void MaximizeButton_Click(object sender, RoutedEventArgs e)
-        {
-            ToggleMaximizeRestore();
-        }
-
-        private void CloseButton_Click(object sender, RoutedEventArgs e)
-        {
-            Close();
-        }
-
-        private void ToggleMaximizeRestore()
-        {
-            if (_isMiniPlayer) return;
-            WindowState = WindowState == WindowState.Maximized ? WindowState.Normal : WindowState.Maximized;
-            UpdateMaximizeIcon();
-        }
-
-        // WICHTIG: ALLE bekannten Medientypen aus mehreren Bibliotheken zusammenfuehren
-        private bool HasExtension(string path, string[] extensions)
-        {
-            var ext = System.IO.Path.GetExtension(path);
-            if (string.IsNullOrWhiteSpace(ext)) return false;
-            return extensions.Contains(ext.ToLowerInvariant());
-        }
-
-        private bool IsAudioFile(string path) => HasExtension(path, _audioExtensions);
-        private bool IsVideoFile(string path) => HasExtension(path, _videoExtensions);
-        private bool IsImageFile(string path) => HasExtension(path, _imageExtensions);
-        private bool IsOtherMediaFile(string path) => HasExtension(path, _otherMediaExtensions);
 
         private bool IsKnownLibraryFile(string path)
         {
             return IsAudioFile(path) || IsVideoFile(path) || IsImageFile(path) || IsOtherMediaFile(path);
-        }
-
-        private string GetMediaType(string path)
-        {
-            if (IsAudioFile(path)) return "Audio";
-            if (IsVideoFile(path)) return "Video";
-            if (IsImageFile(path)) return "Bild";
-            if (IsOtherMediaFile(path)) return "Andere Medien";
-            return "Medien";
-        }
-
-        // WICHTIG: Fast wie alter Code, Dauer aus Tags lesen
-        private string GetDurationText(string path)
-        {
-            if (IsImageFile(path) || IsOtherMediaFile(path)) return "-";
-
-            try
-            {
-                using (var file = TagLib.File.Create(path))
-                {
-                    var d = file.Properties.Duration;
-                    if (d.TotalSeconds <= 0) return "-";
-                    return d.Hours > 0 ? d.ToString(@"h\:mm\:ss") : d.ToString(@"mm\:ss");
-                }
-            }
-            catch
-            {
-                return "-";
-            }
-        }
-
-        private BitmapImage LoadBitmapFromFile(string path)
-        {
-            try
-            {
-                var bmp = new BitmapImage();
-                bmp.BeginInit();
-                bmp.CacheOption = BitmapCacheOption.OnLoad;
-                bmp.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
-                // Nur die Breite setzen, damit das Seitenverhaeltnis erhalten bleibt.
-                bmp.DecodePixelWidth = 300;
-                bmp.UriSource = new Uri(path);
-                bmp.EndInit();
-                bmp.Freeze();
-                return bmp;
-            }
-            catch { return null; }
-        }
-
-        private BitmapImage GetCoverImage(string path)
-        {
-            try
-            {
-                if (string.IsNullOrWhiteSpace(path) || !File.Exists(path)) return null;
-
-                if (IsImageFile(path))
-                    return LoadBitmapFromFile(path);
-
-                using (var file = TagLib.File.Create(path))
-                {
-                    if (file?.Tag?.Pictures == null || file.Tag.Pictures.Length == 0) return null;
-                    var data = file.Tag.Pictures[0]?.Data?.Data;
-                    if (data == null || data.Length == 0) return null;
-
-                    using (var ms = new MemoryStream(data))
-                    {
-                        var image = new BitmapImage();
-                        image.BeginInit();
-                        image.CacheOption = BitmapCacheOption.OnLoad;
-                        image.CreateOptions = BitmapCreateOptions.IgnoreColorProfile;
-                        image.DecodePixelWidth = 300;
-                        image.StreamSource = ms;
-                        image.EndInit();
-                        image.Freeze();
-                        return image;
-                    }
-                }
-            }
-            catch { }
-
-            return null;
-        }
-
-        // WICHTIG: Fast wie alter Code, Tags auslesen
-        private string GetArtistText(string path)
-        {
-            if (IsImageFile(path)) return "Bild";
-            if (IsVideoFile(path)) return "Video";
-            if (IsOtherMediaFile(path)) return "Datei";
-
-            try
-            {
-                using (var file = TagLib.File.Create(path))
-                {
-                    if (file.Tag.Performers != null && file.Tag.Performers.Length > 0)
-                    {
-                        var text = string.Join(", ", file.Tag.Performers);
-                        if (!string.IsNullOrWhiteSpace(text)) return text;
-                    }
-                }
-            }
-            catch { }
-
-            return "Unbekannter Interpret";
-        }
-
-        private string GetAlbumText(string path)
-        {
-            if (IsImageFile(path)) return "Bilder";
-            if (IsVideoFile(path)) return "Videos";
-            if (IsOtherMediaFile(path)) return "Andere Medien";
-
-            try
-            {
-                using (var file = TagLib.File.Create(path))
-                {
-                    if (!string.IsNullOrWhiteSpace(file.Tag.Album)) return file.Tag.Album;
-                }
-            }
-            catch { }
-
-            return "Unbekanntes Album";
-        }
-
-        private string GetGenreText(string path)
-        {
-            if (IsImageFile(path)) return "Bild";
-            if (IsVideoFile(path)) return "Video";
-            if (IsOtherMediaFile(path)) return "Andere Medien";
-
-            try
-            {
-                using (var file = TagLib.File.Create(path))
-                {
-                    if (file.Tag.Genres != null && file.Tag.Genres.Length > 0)
-                    {
-                        var text = string.Join(", ", file.Tag.Genres);
-                        if (!string.IsNullOrWhiteSpace(text)) return text;
-                    }
-                }
-            }
-            catch { }
-
-            return "Unbekanntes Genre";
         }
 
         // Cover erst bei Bedarf laden (nicht waehrend des Bibliotheks-Scans).
@@ -860,42 +520,6 @@ namespace EllaVan
             if (item == null) return;
             if (item.CoverImage != null) return;
             item.CoverImage = GetCoverImage(item.FilePath);
-        }
-
-        // Baut die Bibliothekseintraege parallel aus dem Metadaten-Cache bzw. den Dateien neu auf.
-        private void RebuildLibraryItems()
-        {
-            MetadataCache.EnsureLoaded();
-
-            string currentPath = null;
-            if (_currentIndex >= 0 && _currentIndex < _playlist.Count)
-                currentPath = _playlist[_currentIndex];
-
-            var paths = _playlist.ToArray();
-            var built = new MediaItem[paths.Length];
-            int newCount = 0;
-
-            Parallel.For(0, paths.Length, i =>
-            {
-                bool wasNew;
-                built[i] = BuildMediaItemFromCacheOrFile(paths[i], out wasNew);
-                if (wasNew) Interlocked.Increment(ref newCount);
-            });
-
-            _libraryItems.Clear();
-            foreach (var item in built)
-            {
-                if (item != null) _libraryItems.Add(item);
-            }
-
-            // Neu eingelesene Metadaten im Hintergrund sichern
-            if (newCount > 0)
-                Task.Run(() => MetadataCache.Save());
-
-            if (!string.IsNullOrWhiteSpace(currentPath))
-                _currentIndex = _playlist.FindIndex(x => string.Equals(x, currentPath, StringComparison.OrdinalIgnoreCase));
-            else
-                _currentIndex = -1;
         }
 
         private MediaItem BuildMediaItemFromCacheOrFile(string path, out bool wasNew)
@@ -909,16 +533,16 @@ namespace EllaVan
                 long lastWriteTicks = info.LastWriteTimeUtc.Ticks;
                 long fileSize = info.Length;
 
-                string durationText, artist, album, genre, mediaType;
+                string durationText, artist, album, genre, mediaType, title;
                 if (!MetadataCache.TryGet(path, lastWriteTicks, fileSize,
-                    out durationText, out artist, out album, out genre, out mediaType))
+                    out durationText, out artist, out album, out genre, out mediaType, out title))
                 {
                     durationText = GetDurationText(path);
                     artist = GetArtistText(path);
                     album = GetAlbumText(path);
                     genre = GetGenreText(path);
                     mediaType = GetMediaType(path);
-                    MetadataCache.Set(path, lastWriteTicks, fileSize, durationText, artist, album, genre, mediaType);
+                    MetadataCache.Set(path, lastWriteTicks, fileSize, durationText, artist, album, genre, mediaType, null);
                     wasNew = true;
                 }
 
@@ -962,7 +586,11 @@ namespace EllaVan
                 public string Album;
                 public string Genre;
                 public string MediaType;
+                public string Title;
             }
+
+            // Entries read from the cache file by EnsureLoaded.
+            public static int LoadedCount { get; private set; }
 
             public static void EnsureLoaded()
             {
@@ -970,13 +598,14 @@ namespace EllaVan
                 try
                 {
                     if (!File.Exists(CachePath)) return;
-                    // Format: Pfad | ticks | size | dur | artist | album | genre | mediaType
+                    // Format: Pfad | ticks | size | dur | artist | album | genre | mediaType | title
+                    // (files written before the title field have eight fields)
                     var lines = File.ReadAllLines(CachePath);
                     foreach (var line in lines)
                     {
                         if (string.IsNullOrEmpty(line)) continue;
                         var parts = line.Split('|');
-                        if (parts.Length != 8) continue;
+                        if (parts.Length != 8 && parts.Length != 9) continue;
                         try
                         {
                             var path = Decode(parts[0]);
@@ -989,12 +618,14 @@ namespace EllaVan
                                 Artist = Decode(parts[4]),
                                 Album = Decode(parts[5]),
                                 Genre = Decode(parts[6]),
-                                MediaType = Decode(parts[7])
+                                MediaType = Decode(parts[7]),
+                                Title = parts.Length > 8 ? Decode(parts[8]) : ""
                             };
                             _entries[path] = entry;
                         }
                         catch { }
                     }
+                    LoadedCount = _entries.Count;
                 }
                 catch { }
             }
@@ -1021,7 +652,8 @@ namespace EllaVan
                               .Append(Encode(kv.Value.Artist)).Append('|')
                               .Append(Encode(kv.Value.Album)).Append('|')
                               .Append(Encode(kv.Value.Genre)).Append('|')
-                              .Append(Encode(kv.Value.MediaType))
+                              .Append(Encode(kv.Value.MediaType)).Append('|')
+                              .Append(Encode(kv.Value.Title))
                               .Append('\n');
                         }
                         File.WriteAllText(CachePath, sb.ToString(), Encoding.UTF8);
@@ -1031,10 +663,11 @@ namespace EllaVan
             }
 
             public static bool TryGet(string path, long lastWriteTicks, long fileSize,
-                out string durationText, out string artist, out string album, out string genre, out string mediaType)
+                out string durationText, out string artist, out string album, out string genre, out string mediaType,
+                out string title)
             {
                 Entry e;
-                durationText = artist = album = genre = mediaType = null;
+                durationText = artist = album = genre = mediaType = title = null;
                 if (_entries.TryGetValue(path, out e) &&
                     e.LastWriteTicks == lastWriteTicks &&
                     e.FileSize == fileSize)
@@ -1044,14 +677,18 @@ namespace EllaVan
                     album = e.Album;
                     genre = e.Genre;
                     mediaType = e.MediaType;
+                    title = e.Title;
                     return true;
                 }
                 return false;
             }
 
             public static void Set(string path, long lastWriteTicks, long fileSize,
-                string durationText, string artist, string album, string genre, string mediaType)
+                string durationText, string artist, string album, string genre, string mediaType, string title)
             {
+                // A null title keeps the title already cached for this path.
+                Entry old;
+                if (title == null && _entries.TryGetValue(path, out old)) title = old.Title;
                 _entries[path] = new Entry
                 {
                     LastWriteTicks = lastWriteTicks,
@@ -1060,7 +697,8 @@ namespace EllaVan
                     Artist = artist ?? "",
                     Album = album ?? "",
                     Genre = genre ?? "",
-                    MediaType = mediaType ?? ""
+                    MediaType = mediaType ?? "",
+                    Title = title ?? ""
                 };
             }
 
@@ -1091,7 +729,7 @@ namespace EllaVan
         }
 
         // LRU-Bild-Cache: Dictionary + LinkedList unter einem gemeinsamen Lock.
-        private sealed class LruImageCache
+        private sealed partial class LruImageCache
         {
             private readonly object _lock = new object();
             private readonly int _capacity;
@@ -1122,136 +760,15 @@ namespace EllaVan
                 return false;
             }
 
-            public BitmapImage this[string key]
-            {
-                set
-                {
-                    if (value == null) return;
-                    lock (_lock)
-                    {
-                        LinkedListNode<KeyValuePair<string, BitmapImage>> existing;
-                        if (_map.TryGetValue(key, out existing))
-                        {
-                            _order.Remove(existing);
-                            _map.Remove(key);
-                        }
-                        var node = new LinkedListNode<KeyValuePair<string, BitmapImage>>(
-                            new KeyValuePair<string, BitmapImage>(key, value));
-                        _order.AddFirst(node);
-                        _map[key] = node;
+            // Decoded covers are BGRA, four bytes a pixel; the budget of 64 MiB holds about
+            // 180 large covers or 1,800 thumbnails.
+            private readonly long _maxBytes = 64L * 1024 * 1024;
+            private long _bytes;
 
-                        while (_map.Count > _capacity)
-                        {
-                            var last = _order.Last;
-                            if (last == null) break;
-                            _order.RemoveLast();
-                            _map.Remove(last.Value.Key);
-                        }
-                    }
-                }
+            private static long SizeOf(BitmapImage image)
+            {
+                return (long)image.PixelWidth * image.PixelHeight * 4;
             }
-        }
-
-        private void CoverImage_Loaded(object sender, RoutedEventArgs e)
-        {
-            TryLazyLoadCover(sender as MediaImage);
-        }
-
-        private void CoverImage_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
-        {
-            TryLazyLoadCover(sender as MediaImage);
-        }
-
-        private void TryLazyLoadCover(MediaImage img)
-        {
-            if (img == null) return;
-            var item = img.DataContext as MediaItem;
-            if (item == null || item.CoverImage != null) return;
-            if (string.IsNullOrWhiteSpace(item.FilePath)) return;
-
-            // Sofortiger Memory-Cache-Hit (kein I/O)
-            BitmapImage cached;
-            if (_coverMemCache.TryGetValue(item.FilePath, out cached))
-            {
-                item.CoverImage = cached;
-                return;
-            }
-
-            string path = item.FilePath;
-            Task.Run(async () =>
-            {
-                await _coverLoadGate.WaitAsync().ConfigureAwait(false);
-                try
-                {
-                    var loaded = GetCoverImage(path);
-                    if (loaded != null) _coverMemCache[path] = loaded;
-                    this.Dispatcher.BeginInvoke((Action)(() =>
-                    {
-                        if (item.CoverImage == null) item.CoverImage = loaded;
-                    }));
-                }
-                finally
-                {
-                    _coverLoadGate.Release();
-                }
-            });
-        }
-
-        private List<MediaItem> BuildArtistItems()
-        {
-            return _libraryItems
-                .Where(x => x.MediaType == "Audio")
-                .GroupBy(x => string.IsNullOrWhiteSpace(x.Artist) ? "Unbekannter Interpret" : x.Artist)
-                .OrderBy(g => g.Key)
-                .Select(g => new MediaItem
-                {
-                    Title = g.Key,
-                    Artist = g.Count() + " Titel",
-                    FolderPath = string.Join(", ", g.Select(x => x.Album).Where(a => !string.IsNullOrWhiteSpace(a)).Distinct().Take(3)),
-                    DurationText = g.Count().ToString(),
-                    MediaType = "Interpret",
-                    CoverImage = null,
-                    IsCategoryItem = true
-                })
-                .ToList();
-        }
-
-        private List<MediaItem> BuildAlbumItems()
-        {
-            return _libraryItems
-                .Where(x => x.MediaType == "Audio")
-                .GroupBy(x => string.IsNullOrWhiteSpace(x.Album) ? "Unbekanntes Album" : x.Album)
-                .OrderBy(g => g.Key)
-                .Select(g => new MediaItem
-                {
-                    Title = g.Key,
-                    Artist = g.Select(x => x.Artist).Where(a => !string.IsNullOrWhiteSpace(a)).FirstOrDefault() ?? "Unbekannter Interpret",
-                    FolderPath = g.Select(x => x.Artist).Where(a => !string.IsNullOrWhiteSpace(a)).FirstOrDefault() ?? "Unbekannter Interpret",
-                    DurationText = g.Count().ToString(),
-                    MediaType = "Album",
-                    CoverImage = null,
-                    IsCategoryItem = true
-                })
-                .ToList();
-        }
-
-        private List<MediaItem> BuildGenreItems()
-        {
-            return _libraryItems
-                .Where(x => x.MediaType == "Audio")
-                .GroupBy(x => string.IsNullOrWhiteSpace(x.Genre) ? "Unbekanntes Genre" : x.Genre)
-                .OrderBy(g => g.Key)
-                .Select(g => new MediaItem
-                {
-                    Title = g.Key,
-                    Artist = g.Select(x => x.Artist).Where(a => !string.IsNullOrWhiteSpace(a)).Distinct().Count() + " Interpreten",
-                    FolderPath = g.Select(x => x.Artist).Where(a => !string.IsNullOrWhiteSpace(a)).Distinct().Count().ToString(),
-                    DurationText = g.Count().ToString(),
-                    MediaType = "Genre",
-                    CoverImage = null,
-                    IsCategoryItem = true
-                })
-                .ToList();
         }
 
         private List<MediaItem> BuildVideosItems()
@@ -1267,101 +784,6 @@ namespace EllaVan
         private List<MediaItem> BuildOtherMediaItems()
         {
             return _libraryItems.Where(x => x.MediaType == "Andere Medien").OrderBy(x => x.Title).ToList();
-        }
-
-        private void RefreshCenterList()
-        {
-            // Ohne Header-Elemente nichts aktualisieren
-            if (HeaderTitleText == null || HeaderPathText == null || HeaderLengthText == null || HeaderTypeText == null) return;
-
-            switch (_currentLibraryView)
-            {
-                case LibraryCategoryView.Artists:
-                    _displayItems = BuildArtistItems();
-                    HeaderTitleText.Text = "Interpret";
-                    HeaderPathText.Text = "Alben";
-                    HeaderLengthText.Text = "Titel";
-                    HeaderTypeText.Text = "Typ";
-                    break;
-                case LibraryCategoryView.Albums:
-                    _displayItems = BuildAlbumItems();
-                    HeaderTitleText.Text = "Album";
-                    HeaderPathText.Text = "Interpret";
-                    HeaderLengthText.Text = "Titel";
-                    HeaderTypeText.Text = "Typ";
-                    break;
-                case LibraryCategoryView.Genres:
-                    _displayItems = BuildGenreItems();
-                    HeaderTitleText.Text = "Genre";
-                    HeaderPathText.Text = "Interpreten";
-                    HeaderLengthText.Text = "Titel";
-                    HeaderTypeText.Text = "Typ";
-                    break;
-                case LibraryCategoryView.Videos:
-                    _displayItems = BuildVideosItems();
-                    HeaderTitleText.Text = "Titel";
-                    HeaderPathText.Text = "Pfad";
-                    HeaderLengthText.Text = "Länge";
-                    HeaderTypeText.Text = "Typ";
-                    break;
-                case LibraryCategoryView.Pictures:
-                    _displayItems = BuildPicturesItems();
-                    HeaderTitleText.Text = "Bild";
-                    HeaderPathText.Text = "Pfad";
-                    HeaderLengthText.Text = "Info";
-                    HeaderTypeText.Text = "Typ";
-                    break;
-                case LibraryCategoryView.OtherMedia:
-                    _displayItems = BuildOtherMediaItems();
-                    HeaderTitleText.Text = "Name";
-                    HeaderPathText.Text = "Pfad";
-                    HeaderLengthText.Text = "Info";
-                    HeaderTypeText.Text = "Typ";
-                    break;
-                default:
-                    _displayItems = _libraryItems.Where(x => x.MediaType == "Audio").OrderBy(x => x.Title).ToList();
-                    HeaderTitleText.Text = "Titel";
-                    HeaderPathText.Text = "Pfad";
-                    HeaderLengthText.Text = "Länge";
-                    HeaderTypeText.Text = "Typ";
-                    break;
-            }
-
-            // Live-Suche: Eintraege entsprechend Suchfilter herausfiltern
-            if (!string.IsNullOrEmpty(_searchFilter))
-            {
-                var needle = _searchFilter;
-                _displayItems = _displayItems.Where(x => MatchesSearch(x, needle)).ToList();
-            }
-
-            if (PlaylistList != null)
-            {
-                PlaylistList.ItemsSource = null;
-                PlaylistList.ItemsSource = _displayItems;
-            }
-        }
-
-        private static bool MatchesSearch(MediaItem item, string needle)
-        {
-            if (item == null || string.IsNullOrEmpty(needle)) return true;
-            return ContainsCi(item.Title, needle)
-                || ContainsCi(item.Artist, needle)
-                || ContainsCi(item.Album, needle)
-                || ContainsCi(item.Genre, needle)
-                || ContainsCi(item.FolderPath, needle);
-        }
-
-        private static bool ContainsCi(string haystack, string needle)
-        {
-            if (string.IsNullOrEmpty(haystack)) return false;
-            return haystack.IndexOf(needle, StringComparison.OrdinalIgnoreCase) >= 0;
-        }
-
-        // WICHTIG: Keine Duplikate, Datei nur einmal hinzufuegen
-        private void AddFileIfMissing(string file)
-        {
-            if (!_playlist.Any(p => string.Equals(p, file, StringComparison.OrdinalIgnoreCase)))
-                _playlist.Add(file);
         }
 
         // WICHTIG: Fast wie alter Code, alle bekannten Medien rekursiv scannen
@@ -1392,98 +814,28 @@ namespace EllaVan
             }
         }
 
-        private async Task ScanDefaultLibrariesAsync()
-        {
-            SetStatus("Bibliotheken werden durchsucht...");
-
-            var folders = AppSettings.GetStringList("LibraryFolders");
-
-            // WICHTIG: Fast wie alter Code, automatisch Bibliotheken von Medien, Videos und Bildern zusammenfuehren
-            if (folders.Count == 0)
-            {
-                folders.Add(Environment.GetFolderPath(Environment.SpecialFolder.MyMusic));
-                folders.Add(Environment.GetFolderPath(Environment.SpecialFolder.MyVideos));
-                folders.Add(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures));
-            }
-
-            await Task.Run(() =>
-            {
-                foreach (var folder in folders)
-                    ScanFolderForLibraryFiles(folder);
-
-                RebuildLibraryItems();
-            });
-
-            RefreshCenterList();
-            SyncNowPlayingList();
-            UpdateQueueUI();
-            SyncCurrentSelection();
-            ShowQueueView();
-            SetStatus("Bibliotheken geladen: " + _playlist.Count + " Datei(en) gefunden.");
-        }
-
-        private void MediaPlayer_LengthChanged(object sender, MediaPlayerLengthChangedEventArgs e)
-        {
-            Dispatcher.BeginInvoke((Action)UpdateTimeUI);
-        }
-
         private void MediaPlayer_TimeChanged(object sender, MediaPlayerTimeChangedEventArgs e)
         {
             Dispatcher.BeginInvoke((Action)UpdateTimeUI);
         }
 
-        private void MediaPlayer_EndReached(object sender, EventArgs e)
-        {
-            Dispatcher.BeginInvoke((Action)(() =>
-            {
-                UpdatePlayPauseIcon(false);
-                PlayNext();
-            }));
-        }
-
-        private void UiTimer_Tick(object sender, EventArgs e)
-        {
-            UpdateTimeUI();
-        }
-
-        private void ShowTracks_Click(object sender, RoutedEventArgs e)
-        {
-            _currentLibraryView = LibraryCategoryView.Tracks;
-            RefreshCenterList();
-        }
-
-        private void ShowArtists_Click(object sender, RoutedEventArgs e)
-        {
-            _currentLibraryView = LibraryCategoryView.Artists;
-            RefreshCenterList();
-        }
-
-        private void ShowAlbums_Click(object sender, RoutedEventArgs e)
-        {
-            _currentLibraryView = LibraryCategoryView.Albums;
-            RefreshCenterList();
-        }
-
-        private void ShowGenres_Click(object sender, RoutedEventArgs e)
-        {
-            _currentLibraryView = LibraryCategoryView.Genres;
-            RefreshCenterList();
-        }
-
         private void ShowVideos_Click(object sender, RoutedEventArgs e)
         {
+            _drillKind = null;
             _currentLibraryView = LibraryCategoryView.Videos;
             RefreshCenterList();
         }
 
         private void ShowPictures_Click(object sender, RoutedEventArgs e)
         {
+            _drillKind = null;
             _currentLibraryView = LibraryCategoryView.Pictures;
             RefreshCenterList();
         }
 
         private void ShowOtherMedia_Click(object sender, RoutedEventArgs e)
         {
+            _drillKind = null;
             _currentLibraryView = LibraryCategoryView.OtherMedia;
             RefreshCenterList();
         }
@@ -1534,43 +886,11 @@ namespace EllaVan
             }
         }
 
-        private void RefreshPlaylistUI()
-        {
-            RebuildLibraryItems();
-            RefreshCenterList();
-            SyncNowPlayingList();
-            UpdateQueueUI();
-            SyncCurrentSelection();
-        }
-
-        private void SyncNowPlayingList()
-        {
-            if (NowPlayingList != null)
-            {
-                NowPlayingList.ItemsSource = null;
-                NowPlayingList.ItemsSource = _libraryItems
-                    .Where(x => x.MediaType == "Audio" || x.MediaType == "Video")
-                    .ToList();
-
-                if (NowPlayingStatus != null)
-                    NowPlayingStatus.Text = NowPlayingList.Items.Count + " Elemente";
-            }
-        }
-
-        private void QueueList_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            var item = QueueList?.SelectedItem as MediaItem;
-            if (item == null) return;
-
-            int realIndex = _libraryItems.IndexOf(item);
-            if (realIndex >= 0) PlayIndex(realIndex);
-        }
-
         private void PlaylistList_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             var item = PlaylistList?.SelectedItem as MediaItem;
             if (item == null) return;
-            if (item.IsCategoryItem) return;
+            if (item.IsCategoryItem) { OpenCategory(item); return; }
 
             if (item.MediaType == "Bild")
             {
@@ -1603,50 +923,6 @@ namespace EllaVan
 
             int index = _libraryItems.IndexOf(item);
             if (index >= 0) PlayIndex(index);
-        }
-
-        private void NowPlayingList_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            var item = NowPlayingList?.SelectedItem as MediaItem;
-            if (item == null) return;
-
-            int index = _libraryItems.IndexOf(item);
-            if (index >= 0) PlayIndex(index);
-        }
-
-        private void Play_Click(object sender, RoutedEventArgs e)
-        {
-            if (_libraryItems.Where(x => x.MediaType == "Audio" || x.MediaType == "Video").ToList().Count == 0)
-            {
-                SetStatus("Keine abspielbaren Dateien vorhanden.");
-                return;
-            }
-
-            if (_mediaPlayer == null)
-            {
-                SetStatus("MediaPlayer ist nicht initialisiert.");
-                return;
-            }
-
-            if (_mediaPlayer.IsPlaying)
-            {
-                _mediaPlayer.SetPause(true);
-                UpdatePlayPauseIcon(false);
-                SetStatus("Wiedergabe pausiert.");
-                return;
-            }
-
-            if (_mediaPlayer.State == VLCState.Paused)
-            {
-                _mediaPlayer.SetPause(false);
-                UpdatePlayPauseIcon(true);
-                SetStatus("Wiedergabe fortgesetzt.");
-                return;
-            }
-
-            int startIndex = ResolvePreferredPlayableIndex();
-            if (startIndex < 0) return;
-            PlayIndex(startIndex);
         }
 
         private int ResolvePreferredPlayableIndex()
@@ -1710,11 +986,10 @@ namespace EllaVan
 
             if (item != null && item.MediaType == "Bild")
             {
-                EnsureCoverLoaded(item);
                 if (NowPlayingTitle != null) NowPlayingTitle.Text = item.Title;
                 if (NowPlayingArtist != null) NowPlayingArtist.Text = "Bild";
                 if (CoverImageLarge != null) CoverImageLarge.Source = null;
-                if (CoverImageSmall != null) CoverImageSmall.Source = item.CoverImage;
+                LoadNowPlayingCoverAsync(item);
                 UpdateCoverPlaceholderGlyph(item.MediaType);
                 UpdatePlayPauseIcon(false);
                 SyncCurrentSelection();
@@ -1730,13 +1005,10 @@ namespace EllaVan
 
             SyncCurrentSelection();
 
-            if (item != null)
-                EnsureCoverLoaded(item);
-
             if (NowPlayingTitle != null) NowPlayingTitle.Text = item != null ? item.Title : Path.GetFileNameWithoutExtension(path);
             if (NowPlayingArtist != null) NowPlayingArtist.Text = item != null ? item.Artist : "Unbekannter Interpret";
             if (CoverImageLarge != null) CoverImageLarge.Source = null;
-            if (CoverImageSmall != null) CoverImageSmall.Source = item?.CoverImage;
+            LoadNowPlayingCoverAsync(item);
             UpdateCoverPlaceholderGlyph(item?.MediaType);
 
             if (!File.Exists(path))
@@ -1745,19 +1017,42 @@ namespace EllaVan
                 return;
             }
 
+            // The played track carries the marker that MediaPlayer_LengthChanged looks for.
+            if (_playingItem != null) _playingItem.IsPlaying = false;
+            _playingItem = item;
+            if (item != null) item.IsPlaying = true;
+
             try
             {
-                _mediaPlayer.Stop();
-
-                if (_currentMedia != null)
+                // Stop, new media and play run on the VLC thread; a newer request makes this one
+                // a no-op.
+                int request = Interlocked.Increment(ref _playRequest);
+                _vlcQueue.Add(() =>
                 {
-                    _currentMedia.Dispose();
-                    _currentMedia = null;
-                }
+                    if (request != Volatile.Read(ref _playRequest)) return;
+                    try
+                    {
+                        _mediaPlayer.Stop();
 
-                _currentMedia = new Media(_libVlc, new Uri(path));
-                _mediaPlayer.Media = _currentMedia;
-                _mediaPlayer.Play();
+                        if (_currentMedia != null)
+                        {
+                            _currentMedia.Dispose();
+                            _currentMedia = null;
+                        }
+
+                        _currentMedia = new Media(_libVlc, new Uri(path));
+                        _mediaPlayer.Media = _currentMedia;
+                        _mediaPlayer.Play();
+                    }
+                    catch (Exception ex)
+                    {
+                        Dispatcher.BeginInvoke(new Action(() =>
+                        {
+                            WpfMessageBox.Show(I18n.T("play_error", ex.Message), I18n.T("play_error_title"), WpfMessageBoxButton.OK, WpfMessageBoxImage.Error);
+                            UpdatePlayPauseIcon(false);
+                        }));
+                    }
+                });
                 ApplyCurrentEqualizer();
 
                 // VideoView muss an denselben MediaPlayer gebunden bleiben, sonst zeigt LibVLCSharp.WPF
@@ -1849,17 +1144,9 @@ namespace EllaVan
 
             if (_shuffleEnabled)
             {
-                if (indexes.Count == 1)
-                {
-                    PlayIndex(indexes[0]);
-                    return;
-                }
-
-                int randomIndex = currentIndex;
-                while (randomIndex == currentIndex)
-                {
-                    randomIndex = indexes[_random.Next(0, indexes.Count)];
-                }
+                // Shuffle follows _shuffleOrder, the order that the queue shows.
+                var order = (_shuffleOrder ?? indexes).Where(indexes.Contains).ToList();
+                int randomIndex = order.Count > 0 ? order[(order.IndexOf(currentIndex) + 1) % order.Count] : indexes[0];
 
                 PlayIndex(randomIndex);
                 return;
@@ -1883,7 +1170,10 @@ namespace EllaVan
         private void Shuffle_Click(object sender, RoutedEventArgs e)
         {
             _shuffleEnabled = !_shuffleEnabled;
+            // Turning shuffle on draws one random order of the playable tracks; off clears it.
+            _shuffleOrder = _shuffleEnabled ? GetPlayableIndexes().OrderBy(i => _random.Next()).ToList() : null;
             UpdateModeButtons();
+            UpdateQueueUI();
         }
 
         private void Repeat_Click(object sender, RoutedEventArgs e)
@@ -1976,8 +1266,7 @@ namespace EllaVan
             RecorderCombo.Items.Clear();
             try
             {
-                var master = (IMAPI2.MsftDiscMaster2)Activator.CreateInstance(
-                    Marshal.GetTypeFromCLSID(new Guid("2735412E-7F64-5B0F-8F00-5D77AFBE261E")));
+                var master = new IMAPI2.MsftDiscMaster2();
 
                 if (!master.IsSupportedEnvironment)
                 {
@@ -1989,8 +1278,7 @@ namespace EllaVan
                 for (int i = 0; i < count; i++)
                 {
                     string id = master[i];
-                    var rec = (IMAPI2.MsftDiscRecorder2)Activator.CreateInstance(
-                        Marshal.GetTypeFromCLSID(new Guid("2735412D-7F64-5B0F-8F00-5D77AFBE261E")));
+                    var rec = new IMAPI2.MsftDiscRecorder2();
                     rec.InitializeDiscRecorder(id);
 
                     string label = string.Join(" ", (rec.VolumePathNames as System.Collections.Generic.IEnumerable<object>) ?? new object[0]);
@@ -2013,6 +1301,11 @@ namespace EllaVan
             {
                 SetBurnStatus("Brenner-Scan fehlgeschlagen: " + ex.Message);
             }
+        }
+
+        private void OpenDiscTools_Click(object sender, RoutedEventArgs e)
+        {
+            new DiscToolsWindow { Owner = this }.ShowDialog();
         }
 
         private void SetBurnStatus(string text)
@@ -2184,241 +1477,11 @@ namespace EllaVan
         // Audio-Endungen, die auf die Brennliste uebernommen werden
         private static readonly string[] _burnAudioExt = { ".mp3", ".m4a", ".aac", ".wav", ".flac", ".ogg", ".wma", ".opus", ".aiff", ".aif", ".alac" };
 
-        private async void BurnAudioCD_Click(object sender, RoutedEventArgs e)
-        {
-            if (_burnTracks.Count == 0)
-            {
-                SetBurnStatus("Bitte zuerst Titel hinzufügen.");
-                return;
-            }
-
-            var driveInfo = RecorderCombo?.SelectedItem as BurnDriveInfo;
-            if (driveInfo == null)
-            {
-                SetBurnStatus("Bitte einen Brenner auswählen.");
-                return;
-            }
-
-            var confirm = WpfMessageBox.Show(
-                $"Audio-CD mit {_burnTracks.Count} Titel(n) brennen?\n\nAlle Titel werden in das CD-Audio-Format (44100 Hz, 16 Bit, Stereo) konvertiert.\nBitte sicherstellen, dass ein leerer CD-Rohling eingelegt ist.",
-                "Audio-CD brennen",
-                WpfMessageBoxButton.OKCancel,
-                WpfMessageBoxImage.Question);
-            if (confirm != WpfMessageBoxResult.OK) return;
-
-            BurnStartButton.IsEnabled = false;
-            SetBurnStatus("Konvertiere Titel...");
-            BurnProgress.Value = 0;
-
-            string tempDir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "EllaVan_Burn_" + Guid.NewGuid().ToString("N"));
-
-            try
-            {
-                System.IO.Directory.CreateDirectory(tempDir);
-
-                // Alle Tracks nach WAV konvertieren (via LibVLC)
-                var wavFiles = new List<string>();
-                for (int i = 0; i < _burnTracks.Count; i++)
-                {
-                    var src = _burnTracks[i];
-                    var wavPath = System.IO.Path.Combine(tempDir, "track" + i.ToString("D2") + ".wav");
-
-                    SetBurnStatus($"Konvertiere {i + 1}/{_burnTracks.Count}: {System.IO.Path.GetFileName(src)}");
-                    BurnProgress.Value = (double)(i * 50) / _burnTracks.Count;
-
-                    bool ok = await Task.Run(() => ConvertToWav(src, wavPath));
-                    if (!ok)
-                    {
-                        SetBurnStatus("Konvertierung fehlgeschlagen: " + System.IO.Path.GetFileName(src));
-                        return;
-                    }
-                    wavFiles.Add(wavPath);
-                }
-
-                SetBurnStatus("Brennvorgang wird gestartet...");
-                BurnProgress.Value = 50;
-
-                // IMAPI2 Brennen in einem Task
-                await Task.Run(() => BurnTracksToDisc(driveInfo.Id, wavFiles));
-
-                BurnProgress.Value = 100;
-                SetBurnStatus("Audio-CD erfolgreich gebrannt!");
-                WpfMessageBox.Show("Audio-CD wurde erfolgreich gebrannt!", "Fertig", WpfMessageBoxButton.OK, WpfMessageBoxImage.Information);
-            }
-            catch (COMException ex)
-            {
-                SetBurnStatus("Brennfehler: " + ex.Message);
-                WpfMessageBox.Show("Brennvorgang fehlgeschlagen:\n" + ex.Message, "Fehler", WpfMessageBoxButton.OK, WpfMessageBoxImage.Error);
-            }
-            catch (Exception ex)
-            {
-                SetBurnStatus("Fehler: " + ex.Message);
-                WpfMessageBox.Show("Fehler beim Brennen:\n" + ex.Message, "Fehler", WpfMessageBoxButton.OK, WpfMessageBoxImage.Error);
-            }
-            finally
-            {
-                BurnStartButton.IsEnabled = true;
-
-                // Temp-Dateien aufräumen
-                try
-                {
-                    if (System.IO.Directory.Exists(tempDir))
-                        System.IO.Directory.Delete(tempDir, true);
-                }
-                catch { }
-            }
-        }
-
-        // Konvertiert beliebige Audiodatei nach WAV (44100 Hz, 16 Bit, Stereo) via LibVLC-Transcode
-        private bool ConvertToWav(string inputPath, string outputPath)
-        {
-            try
-            {
-                // Eigene LibVLC-Instanz mit Transcode-Ausgabe, synchron abgewartet
-                using (var convertLibVlc = new LibVLCSharp.Shared.LibVLC(
-                    "--no-video",
-                    "--sout=#transcode{acodec=s16l,channels=2,samplerate=44100}:std{access=file,mux=wav,dst=" + outputPath.Replace("\\", "/") + "}",
-                    "--no-sout-video"))
-                using (var media = new LibVLCSharp.Shared.Media(convertLibVlc, inputPath, LibVLCSharp.Shared.FromType.FromPath))
-                using (var player = new LibVLCSharp.Shared.MediaPlayer(media))
-                {
-                    var done = new System.Threading.ManualResetEventSlim(false);
-                    player.EndReached += (s, ev) => done.Set();
-                    player.EncounteredError += (s, ev) => done.Set();
-
-                    player.Play();
-                    done.Wait(TimeSpan.FromMinutes(10));
-
-                    // Kurze Pause, damit der Writer die letzten Bytes schreiben kann
-                    System.Threading.Thread.Sleep(500);
-                }
-
-                return System.IO.File.Exists(outputPath) && new System.IO.FileInfo(outputPath).Length > 44;
-            }
-            catch
-            {
-                return false;
-            }
-        }
-
-        // Brennt WAV-Dateien als Audio-CD-Tracks über IMAPI2 MsftDiscFormat2TrackAtOnce
-        private void BurnTracksToDisc(string recorderId, List<string> wavFiles)
-        {
-            var rec = (IMAPI2.MsftDiscRecorder2)Activator.CreateInstance(
-                Marshal.GetTypeFromCLSID(new Guid("2735412D-7F64-5B0F-8F00-5D77AFBE261E")));
-            rec.InitializeDiscRecorder(recorderId);
-            rec.AcquireExclusiveAccess(false, "EllaVan");
-
-            try
-            {
-                var track = (IMAPI2.MsftDiscFormat2TrackAtOnce)Activator.CreateInstance(
-                    Marshal.GetTypeFromCLSID(new Guid("27354129-7F64-5B0F-8F00-5D77AFBE261E")));
-
-                track.Recorder = rec;
-                track.ClientName = "EllaVan";
-
-                // Prüfen, ob das eingelegte Medium Audio-CD-Brennen unterstützt
-                if (!track.IsCurrentMediaSupported(rec))
-                    throw new InvalidOperationException("Der eingelegte Datenträger unterstützt kein Audio-CD-Brennen. Bitte einen leeren CD-R/CD-RW einlegen.");
-
-                track.PrepareMedia();
-
-                try
-                {
-                    for (int i = 0; i < wavFiles.Count; i++)
-                    {
-                        var stream = CreateImapiStream(wavFiles[i]);
-                        this.Dispatcher.Invoke(() =>
-                        {
-                            SetBurnStatus("Brenne Track " + (i + 1) + "/" + wavFiles.Count + "...");
-                            BurnProgress.Value = 50 + (double)((i + 1) * 50) / wavFiles.Count;
-                        });
-                        track.AddAudioTrack(stream);
-                    }
-                }
-                finally
-                {
-                    track.ReleaseMedia();
-                }
-            }
-            finally
-            {
-                rec.ReleaseExclusiveAccess();
-            }
-        }
-
         private const uint FILE_ATTRIBUTE_NORMAL = 0x80;
-
-        // Erstellt einen IMAPI2-kompatiblen COM-Stream aus einer WAV-Datei über Shell-API
-        private static IMAPI2.IStream CreateImapiStream(string path)
-        {
-            IMAPI2.IStream stream;
-            // STGM_READ
-            SHCreateStreamOnFileEx(path, 0x00000000, FILE_ATTRIBUTE_NORMAL, false, IntPtr.Zero, out stream);
-            return stream;
-        }
 
         [DllImport("shlwapi.dll", CharSet = CharSet.Unicode, PreserveSig = false)]
         private static extern void SHCreateStreamOnFileEx(string pszFile, uint grfMode, uint dwAttributes,
             bool fCreate, IntPtr pstmTemplate, [MarshalAs(UnmanagedType.Interface)] out IMAPI2.IStream ppstm);
-
-        // WICHTIG: Bibliotheksverwaltung ueber den Optionen-Dialog
-        private void ManageLibraries_Click(object sender, RoutedEventArgs e)
-        {
-            OpenOptionsDialog();
-        }
-
-        private void ApplyMediaInfoChanges_Click(object sender, RoutedEventArgs e)
-        {
-            var item = GetSelectedPlaylistMediaItem() ?? GetCurrentPlayableMediaItem();
-            if (item == null || string.IsNullOrWhiteSpace(item.FilePath))
-            {
-                WpfMessageBox.Show(
-                    "Bitte zuerst einen Titel in der Liste auswählen.",
-                    "Medieninformationen",
-                    WpfMessageBoxButton.OK,
-                    WpfMessageBoxImage.Information);
-                return;
-            }
-
-            OpenMetadataEditor(item.FilePath);
-        }
-
-        // Oeffnet den Metadaten-Editor (wie alter Code, Menue "Bearbeiten" beim Dateieintrag)
-        private void OpenMetadataEditor(string filePath)
-        {
-            var dlg = new MetadataEditorDialog(filePath)
-            {
-                Owner = this
-            };
-            dlg.ShowDialog();
-
-            // Nach dem Speichern: Bibliothek neu aufbauen und Liste aktualisieren
-            if (dlg.Saved)
-            {
-                RefreshPlaylistUI();
-                SetStatus("Metadaten aktualisiert: " + Path.GetFileName(filePath));
-            }
-        }
-
-        private void OpenOptionsDialog()
-        {
-            var dlg = new OptionsDialog
-            {
-                Owner = this
-            };
-            dlg.ShowDialog();
-
-            if (dlg.SettingsChanged)
-            {
-                // Einstellungen anwenden (Lautstaerke, Navigation)
-                int newVol = AppSettings.GetInt("DefaultVolume", 80);
-                if (VolumeSlider != null) VolumeSlider.Value = newVol;
-                ApplyNavVisibilityFromSettings();
-
-                SetStatus("Einstellungen gespeichert.");
-            }
-        }
 
         private void ApplyNavVisibilityFromSettings()
         {
@@ -2429,100 +1492,6 @@ namespace EllaVan
             SetVis(NavVideosButton, AppSettings.GetBool("NavVideos", true));
             SetVis(NavPicturesButton, AppSettings.GetBool("NavPictures", true));
             SetVis(NavOtherButton, AppSettings.GetBool("NavOther", true));
-        }
-
-        private static void SetVis(UIElement el, bool visible)
-        {
-            if (el == null) return;
-            el.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
-        }
-
-        private void ApplyCurrentEqualizer()
-        {
-            if (_mediaPlayer == null) return;
-            try
-            {
-                if (_eqEnabled && _activeEqualizer != null)
-                    _mediaPlayer.SetEqualizer(_activeEqualizer);
-                else
-                    _mediaPlayer.UnsetEqualizer();
-            }
-            catch { }
-        }
-
-        private void Equalizer_Click(object sender, RoutedEventArgs e)
-        {
-            if (_mediaPlayer == null)
-            {
-                WpfMessageBox.Show("Bitte zuerst einen Titel abspielen.", "Equalizer", WpfMessageBoxButton.OK, WpfMessageBoxImage.Information);
-                return;
-            }
-
-            try
-            {
-                var dlg = new EqualizerDialog(_mediaPlayer, _activeEqualizer, _eqEnabled)
-                {
-                    Owner = this
-                };
-                dlg.ShowDialog();
-
-                _activeEqualizer = dlg.ResultEqualizer;
-                _eqEnabled = dlg.ResultEnabled;
-                ApplyCurrentEqualizer();
-            }
-            catch (Exception ex)
-            {
-                WpfMessageBox.Show("Equalizer konnte nicht geöffnet werden:\n" + ex.Message, "Fehler", WpfMessageBoxButton.OK, WpfMessageBoxImage.Error);
-            }
-        }
-
-        private void PlaylistEditMetadata_Click(object sender, RoutedEventArgs e)
-        {
-            var item = GetSelectedPlaylistMediaItem();
-            if (item == null || string.IsNullOrWhiteSpace(item.FilePath)) return;
-            OpenMetadataEditor(item.FilePath);
-        }
-
-        private void SortByTitle_Click(object sender, RoutedEventArgs e)
-        {
-            _playlist = _playlist.OrderBy(p => Path.GetFileNameWithoutExtension(p)).ToList();
-            RefreshPlaylistUI();
-        }
-
-        private void SortByFileName_Click(object sender, RoutedEventArgs e)
-        {
-            _playlist = _playlist.OrderBy(p => Path.GetFileName(p)).ToList();
-            RefreshPlaylistUI();
-        }
-
-        private void SortByPath_Click(object sender, RoutedEventArgs e)
-        {
-            _playlist = _playlist.OrderBy(p => p).ToList();
-            RefreshPlaylistUI();
-        }
-
-        private void CustomizeNavigation_Click(object sender, RoutedEventArgs e)
-        {
-            OpenOptionsDialog();
-        }
-
-        private void Options_Click(object sender, RoutedEventArgs e)
-        {
-            OpenOptionsDialog();
-        }
-
-        // WICHTIG: Fast wie alter Code, Startparameter direkt als Datei oeffnen
-        private void TryOpenFromCommandLine()
-        {
-            try
-            {
-                var args = Environment.GetCommandLineArgs();
-                if (args == null || args.Length < 2) return;
-
-                var path = args[1];
-                OpenFileExternally(path);
-            }
-            catch { }
         }
 
         private static readonly string[] _externalImageExt =
@@ -2541,8 +1510,8 @@ namespace EllaVan
             return _externalImageExt.Contains(ext) || _externalVideoExt.Contains(ext);
         }
 
-        // WICHTIG: Von aussen uebergebene Datei (z.B. Kommandozeile) in der Vorschau oeffnen
-        public void OpenFileExternally(string filePath)
+        // WICHTIG: Von aussen uebergebene Bild- oder Videodatei in der Vorschau oeffnen
+        private void OpenExternalPreview(string filePath)
         {
             try
             {
@@ -2591,246 +1560,9 @@ namespace EllaVan
             catch { }
         }
 
-        private void SetAsDefault_Click(object sender, RoutedEventArgs e)
-        {
-            // Programmatisch kann sich eine App seit Windows 10 nicht selbst als Standard festlegen.
-            // Wir oeffnen stattdessen die Standard-Apps-Einstellungen, wo der Nutzer pro Dateityp waehlt.
-            System.Windows.MessageBox.Show(
-                "Windows oeffnet jetzt die Standard-Apps-Einstellungen.\n\n" +
-                "Suche dort \"EllaVan\" oder waehle einen Dateityp (z.B. .jpg, .mp4) und stelle EllaVan als Standard ein.\n\n" +
-                "Hinweis: Microsoft erlaubt Programmen seit Windows 10 nicht mehr, sich selbst als Standard festzulegen — das musst du manuell bestaetigen.",
-                "Als Standard festlegen",
-                System.Windows.MessageBoxButton.OK,
-                System.Windows.MessageBoxImage.Information);
-
-            try
-            {
-                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo
-                {
-                    FileName = "ms-settings:defaultapps",
-                    UseShellExecute = true
-                });
-            }
-            catch
-            {
-                try { System.Diagnostics.Process.Start("control.exe", "/name Microsoft.DefaultPrograms"); }
-                catch
-                {
-                    System.Windows.MessageBox.Show(
-                        "Die Einstellungen konnten nicht geoeffnet werden. Bitte manuell ueber Windows-Einstellungen → Apps → Standard-Apps.",
-                        "Fehler",
-                        System.Windows.MessageBoxButton.OK,
-                        System.Windows.MessageBoxImage.Warning);
-                }
-            }
-        }
-
         private void EnableMediaStreaming_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.MessageBox.Show("Medienstreaming wird später implementiert.", "Streamen");
-        }
-
-        // WICHTIG: Fast wie alter Code, Wiedergabelisten anlegen, oeffnen und automatisch erstellen
-        private void CreatePlaylist_Click(object sender, RoutedEventArgs e)
-        {
-            if (_playlist.Count == 0)
-            {
-                WpfMessageBox.Show(
-                    "Die Bibliothek ist leer. Füge zuerst Dateien oder einen Ordner hinzu, bevor du eine Wiedergabeliste speicherst.",
-                    "Wiedergabeliste erstellen",
-                    WpfMessageBoxButton.OK,
-                    WpfMessageBoxImage.Information);
-                return;
-            }
-
-            var dir = GetPlaylistsDirectory();
-            Directory.CreateDirectory(dir);
-
-            var dlg = new Microsoft.Win32.SaveFileDialog
-            {
-                Title = "Wiedergabeliste speichern",
-                Filter = "M3U Wiedergabeliste (*.m3u8)|*.m3u8|M3U Wiedergabeliste (*.m3u)|*.m3u",
-                DefaultExt = ".m3u8",
-                InitialDirectory = dir,
-                FileName = "Neue Wiedergabeliste.m3u8"
-            };
-            if (dlg.ShowDialog() != true) return;
-
-            try
-            {
-                SaveM3u(dlg.FileName, _playlist);
-                SetStatus("Wiedergabeliste gespeichert: " + Path.GetFileName(dlg.FileName));
-            }
-            catch (Exception ex)
-            {
-                WpfMessageBox.Show("Wiedergabeliste konnte nicht gespeichert werden:\n" + ex.Message,
-                    "Fehler", WpfMessageBoxButton.OK, WpfMessageBoxImage.Error);
-            }
-        }
-
-        private void OpenPlaylist_Click(object sender, RoutedEventArgs e)
-        {
-            var dir = GetPlaylistsDirectory();
-            Directory.CreateDirectory(dir);
-
-            var dlg = new Microsoft.Win32.OpenFileDialog
-            {
-                Title = "Wiedergabeliste öffnen",
-                Filter = "M3U Wiedergabeliste (*.m3u;*.m3u8)|*.m3u;*.m3u8|Alle Dateien|*.*",
-                InitialDirectory = dir,
-                Multiselect = false
-            };
-            if (dlg.ShowDialog() != true) return;
-
-            try
-            {
-                var tracks = LoadM3u(dlg.FileName);
-                int added = 0;
-                foreach (var t in tracks)
-                {
-                    if (IsKnownLibraryFile(t) && File.Exists(t))
-                    {
-                        int before = _playlist.Count;
-                        AddFileIfMissing(t);
-                        if (_playlist.Count > before) added++;
-                    }
-                }
-
-                RefreshPlaylistUI();
-                ShowQueueView();
-                SetStatus("Wiedergabeliste geladen: " + added + " neue Datei(en) aus " + Path.GetFileName(dlg.FileName));
-            }
-            catch (Exception ex)
-            {
-                WpfMessageBox.Show("Wiedergabeliste konnte nicht geladen werden:\n" + ex.Message,
-                    "Fehler", WpfMessageBoxButton.OK, WpfMessageBoxImage.Error);
-            }
-        }
-
-        private void CreateAutoPlaylist_Click(object sender, RoutedEventArgs e)
-        {
-            var audio = _libraryItems
-                .Where(x => x.MediaType == "Audio" && !string.IsNullOrWhiteSpace(x.FilePath))
-                .Select(x => Tuple.Create(x.FilePath, x.Artist ?? string.Empty, x.Album ?? string.Empty, x.Genre ?? string.Empty))
-                .ToList();
-
-            if (audio.Count == 0)
-            {
-                WpfMessageBox.Show(
-                    "Die Bibliothek enthält keine Audiotitel. Bitte zuerst Ordner scannen.",
-                    "Automatische Wiedergabeliste",
-                    WpfMessageBoxButton.OK,
-                    WpfMessageBoxImage.Information);
-                return;
-            }
-
-            new AutoPlaylistDialog(audio) { Owner = this }.ShowDialog();
-        }
-
-        private static string GetPlaylistsDirectory()
-        {
-            return System.IO.Path.Combine(
-                Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-                "EllaVan",
-                "Playlists");
-        }
-
-        private static void SaveM3u(string path, IEnumerable<string> files)
-        {
-            var sb = new System.Text.StringBuilder();
-            sb.Append("#EXTM3U\n");
-            foreach (var f in files)
-            {
-                if (string.IsNullOrWhiteSpace(f)) continue;
-                sb.Append(f).Append('\n');
-            }
-            System.IO.File.WriteAllText(path, sb.ToString(), new System.Text.UTF8Encoding(false));
-        }
-
-        private static List<string> LoadM3u(string path)
-        {
-            var list = new List<string>();
-            var dir = System.IO.Path.GetDirectoryName(path) ?? string.Empty;
-            foreach (var raw in System.IO.File.ReadAllLines(path))
-            {
-                var line = (raw ?? string.Empty).Trim();
-                if (string.IsNullOrEmpty(line)) continue;
-                if (line.StartsWith("#")) continue;
-                var file = line;
-                if (!System.IO.Path.IsPathRooted(file))
-                {
-                    try { file = System.IO.Path.GetFullPath(System.IO.Path.Combine(dir, file)); }
-                    catch { }
-                }
-                list.Add(file);
-            }
-            return list;
-        }
-
-        // Live-Suche im Title-Suchfeld, wie alter Code
-        private void SearchBox_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            var tb = sender as MediaTextBox;
-            if (tb == null) return;
-
-            var text = tb.Text ?? string.Empty;
-            if (string.Equals(text, SearchPlaceholder, StringComparison.Ordinal))
-            {
-                _searchFilter = string.Empty;
-            }
-            else
-            {
-                _searchFilter = text.Trim();
-            }
-
-            RefreshCenterList();
-        }
-
-        private void SearchBox_GotFocus(object sender, RoutedEventArgs e)
-        {
-            var tb = sender as MediaTextBox;
-            if (tb == null) return;
-            if (string.Equals(tb.Text, SearchPlaceholder, StringComparison.Ordinal))
-            {
-                tb.Text = string.Empty;
-                tb.Foreground = System.Windows.Media.Brushes.White;
-            }
-        }
-
-        private void SearchBox_LostFocus(object sender, RoutedEventArgs e)
-        {
-            var tb = sender as MediaTextBox;
-            if (tb == null) return;
-            if (string.IsNullOrWhiteSpace(tb.Text))
-            {
-                tb.Text = SearchPlaceholder;
-                tb.Foreground = new System.Windows.Media.SolidColorBrush(
-                    System.Windows.Media.Color.FromRgb(0x71, 0x71, 0x7A));
-                _searchFilter = string.Empty;
-                RefreshCenterList();
-            }
-        }
-
-        private MediaItem GetSelectedPlaylistMediaItem()
-        {
-            return PlaylistList?.SelectedItem as MediaItem;
-        }
-
-        private MediaItem GetCurrentPlayableMediaItem()
-        {
-            if (_currentIndex >= 0 && _currentIndex < _libraryItems.Count)
-                return _libraryItems[_currentIndex];
-
-            var q = QueueList?.SelectedItem as MediaItem;
-            if (q != null) return q;
-
-            var p = PlaylistList?.SelectedItem as MediaItem;
-            if (p != null) return p;
-
-            var n = NowPlayingList?.SelectedItem as MediaItem;
-            if (n != null) return n;
-
-            return null;
         }
 
         // WICHTIG: Fast wie alter Code, Vorschau fuer Bilder und Videos in eigenem Fenster
@@ -2911,40 +1643,5 @@ namespace EllaVan
             OpenMediaPreview(item);
         }
 
-        protected override void OnStateChanged(EventArgs e)
-        {
-            base.OnStateChanged(e);
-            UpdateMaximizeIcon();
-        }
-
-        protected override void OnClosed(EventArgs e)
-        {
-            base.OnClosed(e);
-
-            try
-            {
-                if (_uiTimer != null) _uiTimer.Stop();
-
-                if (_mediaPlayer != null)
-                {
-                    _mediaPlayer.Stop();
-                    _mediaPlayer.Dispose();
-                }
-
-                if (_currentMedia != null)
-                {
-                    _currentMedia.Dispose();
-                    _currentMedia = null;
-                }
-
-                if (_libVlc != null)
-                    _libVlc.Dispose();
-            }
-            catch
-            {
-            }
-
-            Environment.Exit(0);
-        }
     }
 }

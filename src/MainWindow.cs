@@ -36,14 +36,6 @@ namespace EllaVan
             public long Size;
         }
 
-        private enum LibraryCategoryView
-        {
-            Tracks = 0,
-            Artists = 1,
-            Albums = 2,
-            Genres = 3
-        }
-
         // Keeps the most recently set bitmaps, evicting the oldest once the byte budget is exceeded.
         private sealed partial class LruImageCache
         {
@@ -389,6 +381,55 @@ namespace EllaVan
                     throw new InvalidOperationException("Setup");
             }
             return tmp;
+        }
+
+        // The manifest fetched at launch, when it names a newer version than this one.
+        public static async Task<Manifest> CheckForUpdateAsync()
+        {
+            Manifest m = await App.WaitForManifestAsync(15000);
+            return (m != null && IsNewer(m.Version, CurrentVersion())) ? m : null;
+        }
+
+        // Mandatory updates show their window; others ask first. The app shuts down once an
+        // installer was started or the mandatory window was quit. No update starts during a burn.
+        public static async Task PromptAndUpdateAsync(Manifest m, Window owner)
+        {
+            Func<bool> busy = () =>
+            {
+                if (!((owner as MainWindow)?._burning ?? false)) return false;
+                MessageBox.Show(owner, I18n.T("upd_busy"), "EllaVan", MessageBoxButton.OK, MessageBoxImage.Information);
+                return true;
+            };
+            if (busy()) return;
+            Func<string, string> get = key => MainWindow.AppSettings.GetString(key, null);
+            if (MandatoryUpdate.IsRequired(m, get))
+            {
+                MandatoryUpdate.ShowWindow("EllaVan", m, App.IsDarkMode(), get,
+                    (key, value) => { MainWindow.AppSettings.Set(key, value); MainWindow.AppSettings.Save(); });
+                Application.Current.Shutdown();
+                return;
+            }
+
+            var now = new Forms.TaskDialogButton(I18n.T("upd_now"));
+            var page = new Forms.TaskDialogPage
+            {
+                Caption = "EllaVan",
+                Heading = I18n.T("upd_available", m.Version),
+                Text = m.NotesFor(I18n.Lang),
+                Buttons = { now, new Forms.TaskDialogButton(I18n.T("upd_later")) }
+            };
+            if (Forms.TaskDialog.ShowDialog(new WindowInteropHelper(owner).Handle, page) != now) return;
+            try
+            {
+                string exe = await DownloadAsync(m, null, CancellationToken.None);
+                if (busy()) return;
+                RunInstaller(exe);
+                Application.Current.Shutdown();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(owner, I18n.T("upd_failed", ex.Message), "EllaVan", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
         }
 
         public static void RunInstaller(string path)

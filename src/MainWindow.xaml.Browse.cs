@@ -128,6 +128,28 @@ namespace EllaVan
                         HeaderTypeText.Text = I18n.T("type");
                         break;
 
+                    case LibraryCategoryView.Videos:
+                        _displayItems = BuildVideosItems();
+                        HeaderTitleText.Text = "Titel";
+                        HeaderPathText.Text = "Pfad";
+                        HeaderLengthText.Text = "Länge";
+                        HeaderTypeText.Text = "Typ";
+                        break;
+                    case LibraryCategoryView.Pictures:
+                        _displayItems = BuildPicturesItems();
+                        HeaderTitleText.Text = "Bild";
+                        HeaderPathText.Text = "Pfad";
+                        HeaderLengthText.Text = "Info";
+                        HeaderTypeText.Text = "Typ";
+                        break;
+                    case LibraryCategoryView.OtherMedia:
+                        _displayItems = BuildOtherMediaItems();
+                        HeaderTitleText.Text = "Name";
+                        HeaderPathText.Text = "Pfad";
+                        HeaderLengthText.Text = "Info";
+                        HeaderTypeText.Text = "Typ";
+                        break;
+
                     default: // Titel / "Titles"
                         _displayItems = _libraryItems
                             .Where(x => x.MediaType == "Audio")

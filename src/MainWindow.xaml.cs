@@ -301,6 +301,14 @@ namespace EllaVan
             SyncCurrentSelection();
         }
 
+        // Re-renders the texts set from code in the current language, after the options dialog.
+        private void RefreshTexts()
+        {
+            RefreshCenterList();
+            SyncNowPlayingList();
+            UpdateQueueUI();
+        }
+
         private void SyncNowPlayingList()
         {
             if (NowPlayingList != null)
@@ -322,15 +330,6 @@ namespace EllaVan
         {
             if (!(QueueList?.SelectedItem is MediaItem item)) return;
             // Items not found in _libraryItems give -1 and are ignored.
-            int idx = _libraryItems.IndexOf(item);
-            if (idx >= 0) PlayIndex(idx);
-        }
-
-        private void PlaylistList_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
-        {
-            if (!(PlaylistList?.SelectedItem is MediaItem item)) return;
-            // Category rows open that category instead of playing.
-            if (item.IsCategoryItem) { OpenCategory(item); return; }
             int idx = _libraryItems.IndexOf(item);
             if (idx >= 0) PlayIndex(idx);
         }

@@ -52,13 +52,13 @@ namespace EllaVan
             if (TopBarRow != null)
                 TopBarRow.Height = new GridLength(52);
             // Row heights go back to 52 for the top bar, 36 for the menu bar, the remaining space
-            // for the content and 96 for the bottom bar.
+            // for the content and 170 for the bottom bar.
             if (MenuBarRow != null)
                 MenuBarRow.Height = new GridLength(36);
             if (MainContentRow != null)
                 MainContentRow.Height = new GridLength(1, GridUnitType.Star);
             if (BottomBarRow != null)
-                BottomBarRow.Height = new GridLength(96);
+                BottomBarRow.Height = new GridLength(170);
 
             // Fenstergröße wiederherstellen
             this.MinWidth = _normalMinWidth;
@@ -345,10 +345,6 @@ namespace EllaVan
         private bool IsVideoFile(string path) => HasExtension(path, _videoExtensions);
         private bool IsImageFile(string path) => HasExtension(path, _imageExtensions);
         private bool IsOtherMediaFile(string path) => HasExtension(path, _otherMediaExtensions);
-        /// <summary>
-        /// Only audio files count as library files; videos, images and other media do not.
-        /// </summary>
-        private bool IsKnownLibraryFile(string path) => IsAudioFile(path);
 
         /// <summary>
         /// Checks run in a fixed order, so an extension listed in more than one array gets the
