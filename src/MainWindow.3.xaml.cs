@@ -38,7 +38,7 @@ namespace EllaVan
 {
     public partial class MainWindow : Window
     {
-        // LRU-Cache (200 Eintraege) mit eigenem Lock.
+        // LRU-Cache mit Byte-Budget (siehe LruImageCache) und eigenem Lock.
         private static readonly LruImageCache _coverMemCache = new LruImageCache(CoverCacheCapacity);
         // Limitiert parallele Disk-Ladevorgaenge fuer Cover.
         private static readonly SemaphoreSlim _coverLoadGate = new SemaphoreSlim(2, 2);
