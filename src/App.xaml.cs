@@ -89,6 +89,8 @@ namespace EllaVan
                     Dispatcher.Invoke(new Action(ApplyTheme));
             };
             CrashLog.Install(this);
+            // The update offer is a WinForms TaskDialog, which needs visual styles.
+            System.Windows.Forms.Application.EnableVisualStyles();
 
             _pipeCts = new CancellationTokenSource();
             StartPipeServer(_pipeCts.Token);

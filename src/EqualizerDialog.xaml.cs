@@ -1,7 +1,7 @@
 /*
- * Code behind the equalizer dialog. It edits the caller's equalizer in place (a flat one is
- * created only when the caller has none), and every change - preset, band slider, on/off box,
- * reset - is pushed to the player through EqTools.Apply so it is heard at once. A preset is copied
+ * Code behind the equalizer dialog. It edits the caller's equalizer in place (when the caller has
+ * none, one is built from the saved preset and bands), and every change - preset, band slider,
+ * on/off box, reset - is pushed to the player through EqTools.Apply so it is heard at once. A preset is copied
  * band by band into that equalizer; moving a slider or resetting turns the preset into "custom"
  * (-1). _loading keeps slider updates made in code from counting as user moves. When the window
  * closes, however it closes, the on/off state, preset index and band string are saved.
@@ -38,13 +38,11 @@ namespace EllaVan
         {
             InitializeComponent();
             _player = player;
-            _eq = current ?? new Equalizer();
+            _eq = current ?? EqTools.FromSettings(AppSettings.GetInt("EqPreset", -1), AppSettings.GetString("EqBands", ""));
             _enabled = enabled;
             EqTools.Clamp(_eq);     // the sliders cannot show values beyond the cap
 
-            // The saved preset only describes current if there is one; a fresh flat equalizer is
-            // custom.
-            _preset = current != null ? AppSettings.GetInt("EqPreset", -1) : -1;
+            _preset = AppSettings.GetInt("EqPreset", -1);
             if (_preset < 0 || _preset >= _eq.PresetCount) _preset = -1;
 
             _loading = true;

@@ -1026,10 +1026,16 @@ namespace EllaVan
             UpdateMaximizeIcon();
         }
 
+        protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
+        {
+            base.OnClosing(e);
+            // Saved while the window still exists; once it is closed, RestoreBounds is empty.
+            SaveWindowPlacement();
+        }
+
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
-            SaveWindowPlacement();
             try
             {
                 if (_uiTimer != null)

@@ -695,10 +695,11 @@ namespace EllaVan
 
             // aktuelles Element merken, danach Index neu zuordnen
             string currentPath = null;
-            // The current entry is saved by path before the list changes, since its index may be
-            // different after the rebuild.
-            if (_currentIndex >= 0 && _currentIndex < _playlist.Count)
-                currentPath = _playlist[_currentIndex];
+            // The current entry is saved by path, since its index may be different after the
+            // rebuild; _libraryItems still holds the old order, while a sort has already replaced
+            // _playlist.
+            if (_currentIndex >= 0 && _currentIndex < _libraryItems.Count)
+                currentPath = _libraryItems[_currentIndex].FilePath;
 
             // nur neue Pfade bauen
             var missing = new List<string>();
@@ -761,6 +762,9 @@ namespace EllaVan
                 _currentIndex = _playlist.FindIndex(x => string.Equals(x, currentPath, StringComparison.OrdinalIgnoreCase));
             else
                 _currentIndex = -1;
+            // While shuffle is on, a new order is drawn for the changed list, so it covers exactly
+            // its playable tracks.
+            if (_shuffleEnabled) _shuffleOrder = GetPlayableIndexes().OrderBy(i => _random.Next()).ToList();
         }
 
         /// <summary>
@@ -806,7 +810,9 @@ namespace EllaVan
                 Artist = artist,
                 Album = album,
                 Genre = genre,
-                CoverKey = MediaItem.MakeCoverKey(path, album, artist),
+                // Only audio shares a cover per album; pictures, videos and other files key it by
+                // their own path, since their album and artist are fixed labels.
+                CoverKey = IsAudioFile(path) ? MediaItem.MakeCoverKey(path, album, artist) : path,
             };
             return item;
         }
