@@ -794,7 +794,8 @@ namespace EllaVan
 
             try
             {
-                var files = Directory.EnumerateFiles(folderPath, "*.*", SearchOption.AllDirectories);
+                var files = Directory.EnumerateFiles(folderPath, "*.*",
+                    new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true, AttributesToSkip = 0 });
                 foreach (var file in files)
                 {
                     if (IsKnownLibraryFile(file))
@@ -803,7 +804,7 @@ namespace EllaVan
             }
             catch (UnauthorizedAccessException)
             {
-                // Manche Unterordner haben keine Rechte; ignorieren
+                // Ordner ohne Rechte; ignorieren (Unterordner überspringt IgnoreInaccessible)
             }
             catch (PathTooLongException)
             {

@@ -37,7 +37,8 @@ namespace EllaVan
                             string raw = line.Substring(tab + 1);
                             try
                             {
-                                _values[key] = Encoding.UTF8.GetString(Convert.FromBase64String(raw));
+                                // A value set before a late read stays, as it is the newer one.
+                                _values.TryAdd(key, Encoding.UTF8.GetString(Convert.FromBase64String(raw)));
                             }
                             catch
                             {
@@ -47,7 +48,8 @@ namespace EllaVan
                     }
                     catch
                     {
-                        // Corrupt store; fall back to defaults.
+                        // Unreadable store (e.g. locked); defaults apply until a later call reads it.
+                        _loaded = false;
                     }
                 }
             }
@@ -56,6 +58,9 @@ namespace EllaVan
             {
                 lock (_sync)
                 {
+                    // A store that could not be read is not overwritten with only the newer values.
+                    EnsureLoaded();
+                    if (!_loaded) return;
                     try
                     {
                         Directory.CreateDirectory(Dir);

@@ -122,10 +122,10 @@ namespace EllaVan
         public static void ShowWindow(string appName, AppUpdater.Manifest m, bool dark,
                                       Func<string, string> get, Action<string, string> set)
         {
-            int tries; int.TryParse(get("ForcedUpdateTries") ?? "0", out tries);
             var w = new MandatoryUpdateWindow(appName, m, dark,
                 () =>
                 {
+                    int tries; int.TryParse(get("ForcedUpdateTries") ?? "0", out tries);
                     int n = (get("ForcedUpdateVersion") == m.Version) ? tries : 0;
                     set("ForcedUpdateVersion", m.Version);
                     set("ForcedUpdateTries", (n + 1).ToString());

@@ -49,7 +49,8 @@ namespace EllaVan
                     MessageBoxButton.OK,
                     MessageBoxImage.Information);
 
-                Close();
+                // Closed once shown, since the caller still calls Show on it.
+                Loaded += (s, e) => Close();
                 return;
             }
 
