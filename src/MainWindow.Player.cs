@@ -77,7 +77,7 @@ namespace EllaVan
         private Thread _vlcThread;
         private int _playRequest;
 
-        // WICHTIG: Fast wie alter Code, Dateien aus mehreren Bibliotheken zusammenfuehren.
+        // Dateien aus mehreren Bibliotheken zusammenfuehren.
         private readonly string[] _audioExtensions = { ".mp3", ".flac", ".wav", ".m4a", ".aac" };
         private readonly string[] _videoExtensions = { ".mp4", ".mkv", ".avi", ".mov", ".wmv" };
         private readonly string[] _imageExtensions = { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".webp", ".tif", ".tiff" };
@@ -93,7 +93,7 @@ namespace EllaVan
         private bool _isBurnView;
         private readonly List<string> _burnTracks = new List<string>();
 
-        // WICHTIG: Wie alter Code, Mini-Player als kleines Fenster unten rechts
+        // Mini-Player als kleines Fenster unten rechts
         private double _normalWidth;
         private double _normalHeight;
         private double _normalLeft;
@@ -183,7 +183,7 @@ namespace EllaVan
         {
             InitializeComponent();
 
-            // WICHTIG:ANIMATION - Fenster komplett unsichtbar und nicht klickbar
+            // Fenster komplett unsichtbar und nicht klickbar
             WindowStartupLocation = WindowStartupLocation.Manual;
             this.Opacity = 0;
             this.IsHitTestVisible = false;
@@ -442,7 +442,7 @@ namespace EllaVan
             MaximizeIcon.Text = WindowState == WindowState.Maximized ? "\uE923" : "\uE922";
         }
 
-        // WICHTIG: Fast wie alter Code, Titelbar zum Verschieben und Maximieren
+        // Titelbar zum Verschieben und Maximieren
         private void TitleBar_MouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             if (_isMiniPlayer) { try { DragMove(); } catch { } return; }
@@ -468,7 +468,7 @@ namespace EllaVan
             EnterMiniPlayer();
         }
 
-        // WICHTIG: Wie alter Code, Mini-Player als kleines Fenster unten rechts (Bildschirmposition merken)
+        // Mini-Player als kleines Fenster unten rechts (Bildschirmposition merken)
         private void EnterMiniPlayer()
         {
             if (_isMiniPlayer) return;
@@ -488,7 +488,7 @@ namespace EllaVan
 
             _isMiniPlayer = true;
 
-            // WICHTIG: KOMPLETT das alte volle Fenster ausblenden, nichts zusaetzlich anlegen
+            // Das volle Fenster komplett ausblenden, nichts zusaetzlich anlegen
             if (TopBarRow != null) TopBarRow.Height = new GridLength(0);
             if (MenuBarRow != null) MenuBarRow.Height = new GridLength(0);
             if (MainContentRow != null) MainContentRow.Height = new GridLength(1, GridUnitType.Star);
@@ -786,7 +786,7 @@ namespace EllaVan
             return _libraryItems.Where(x => x.MediaType == "Andere Medien").OrderBy(x => x.Title).ToList();
         }
 
-        // WICHTIG: Fast wie alter Code, alle bekannten Medien rekursiv scannen
+        // Alle bekannten Medien rekursiv scannen
         private void ScanFolderForLibraryFiles(string folderPath)
         {
             if (string.IsNullOrWhiteSpace(folderPath)) return;
@@ -855,7 +855,7 @@ namespace EllaVan
                 int added = 0;
                 foreach (var file in dlg.FileNames)
                 {
-                    // WICHTIG: Playlist-Dateien syntaktisch importieren, nicht als Playlisteintrag hinzufuegen
+                    // Playlist-Dateien syntaktisch importieren, nicht als Playlisteintrag hinzufuegen
                     var ext = Path.GetExtension(file);
                     if (string.Equals(ext, ".m3u", StringComparison.OrdinalIgnoreCase)
                         || string.Equals(ext, ".m3u8", StringComparison.OrdinalIgnoreCase))
@@ -1255,7 +1255,7 @@ namespace EllaVan
             return t.Hours > 0 ? t.ToString(@"h\:mm\:ss") : t.ToString(@"mm\:ss");
         }
 
-        // WICHTIG: Fast wie alter Code, Brenner automatisch erkennen
+        // Brenner automatisch erkennen
         private void RescanRecorders_Click(object sender, RoutedEventArgs e)
         {
             ScanDiscRecorders();
@@ -1380,7 +1380,7 @@ namespace EllaVan
             SetBurnStatus("Brennliste geleert.");
         }
 
-        // WICHTIG: Dateien, Ordner oder Playlist-Eintraege auf die Brennliste ziehen.
+        // Dateien, Ordner oder Playlist-Eintraege auf die Brennliste ziehen.
         private void BurnTrackList_DragOver(object sender, DragEventArgs e)
         {
             bool ok = e.Data.GetDataPresent(typeof(string[])) || e.Data.GetDataPresent(DataFormats.FileDrop);
@@ -1511,7 +1511,7 @@ namespace EllaVan
             return _externalImageExt.Contains(ext) || _externalVideoExt.Contains(ext);
         }
 
-        // WICHTIG: Von aussen uebergebene Bild- oder Videodatei in der Vorschau oeffnen
+        // Von aussen uebergebene Bild- oder Videodatei in der Vorschau oeffnen
         private void OpenExternalPreview(string filePath)
         {
             try
@@ -1519,7 +1519,7 @@ namespace EllaVan
                 if (string.IsNullOrWhiteSpace(filePath)) return;
                 if (!File.Exists(filePath)) return;
 
-                // WICHTIG: Wie Windows 11 Fotos-App — sortierte Geschwister-Dateien aus demselben
+                // Wie Windows 11 Fotos-App — sortierte Geschwister-Dateien aus demselben
                 // Ordner mitgeben, damit der Preview-Viewer zum vorigen / naechsten navigieren kann.
                 List<string> siblings;
                 int startIndex = 0;
@@ -1546,7 +1546,7 @@ namespace EllaVan
                     startIndex = 0;
                 }
 
-                // WICHTIG: Vorhandenes Preview-Fenster wiederverwenden statt duplizieren.
+                // Vorhandenes Preview-Fenster wiederverwenden statt duplizieren.
                 MediaPreviewWindow existing = null;
                 foreach (Window win in OwnedWindows)
                 {
@@ -1566,7 +1566,7 @@ namespace EllaVan
             System.Windows.MessageBox.Show("Medienstreaming wird später implementiert.", "Streamen");
         }
 
-        // WICHTIG: Fast wie alter Code, Vorschau fuer Bilder und Videos in eigenem Fenster
+        // Vorschau fuer Bilder und Videos in eigenem Fenster
         private void OpenMediaPreview(MediaItem item)
         {
             if (item == null || string.IsNullOrWhiteSpace(item.FilePath))
@@ -1601,7 +1601,7 @@ namespace EllaVan
                 return;
             }
 
-            // WICHTIG: Vorschau nutzt die gleiche Mediensammlung wie die Player-Liste, damit
+            // Vorschau nutzt die gleiche Mediensammlung wie die Player-Liste, damit
             // im Vorschaufenster vor- und zurueckgeblaettert werden kann.
             var siblings = _libraryItems
                 .Where(x => x.MediaType == item.MediaType && !string.IsNullOrWhiteSpace(x.FilePath))
@@ -1618,7 +1618,7 @@ namespace EllaVan
             new MediaPreviewWindow(siblings, startIndex) { Owner = this }.Show();
         }
 
-        // Klick auf das "Now Playing"-Coverbild oeffnet die Vorschau wie im alten Player
+        // Klick auf das "Now Playing"-Coverbild oeffnet die Vorschau
         private void CoverImageLarge_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             var item = GetSelectedPlaylistMediaItem();
