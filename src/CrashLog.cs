@@ -48,7 +48,7 @@ namespace EllaVan
                 string p = Write("Oberflaeche", ev.Exception);
                 string msg = ev.Exception.ToString();
                 if (!string.IsNullOrEmpty(p)) msg = msg + "\n\n→ " + p;
-                try { MessageBox.Show(msg, I18n.T("crash", Array.Empty<object>()), MessageBoxButton.OK, MessageBoxImage.Error); }
+                try { MessageBox.Show(msg, I18n.T("crash"), MessageBoxButton.OK, MessageBoxImage.Error); }
                 catch { }
                 ev.Handled = true;
                 app.Shutdown(1);

@@ -199,7 +199,7 @@ namespace EllaVan
             var dlg = new SaveFileDialog
             {
                 Filter = I18n.T("dt_iso_filter"),
-                FileName = ((string.IsNullOrWhiteSpace(label) ? "Disc" : label.Trim())) + ".iso"
+                FileName = (string.IsNullOrWhiteSpace(label) ? "Disc" : label.Trim()) + ".iso"
             };
             if (dlg.ShowDialog(this) != true) return;
             string target = dlg.FileName;

@@ -417,7 +417,7 @@ namespace EllaVan
                     // rejected before any reads.
                     if (fs.Length < 44) return 0;
                     var head = br.ReadBytes(10);
-                    if (head[0] == (byte)'I' && head[1] == (byte)'D' && head[2] == (byte)'3')
+                    if (head[0] == 'I' && head[1] == 'D' && head[2] == '3')
                     {
                         // The ID3v2 tag size is stored as four 7-bit bytes: for size bytes 00 00
                         // 02 01 this gives (2 << 7) | 1 = 257. The RIFF header is then expected at
@@ -660,13 +660,8 @@ namespace EllaVan
 
             Task.Run(() =>
             {
-                BitmapImage loaded = null;
-                try
-                {
-                    loaded = GetCoverImage(path, CoverLargePx);
-                    if (loaded != null) _coverMemCache[key] = loaded;
-                }
-                finally { }
+                BitmapImage loaded = GetCoverImage(path, CoverLargePx);
+                if (loaded != null) _coverMemCache[key] = loaded;
 
                 Dispatcher.BeginInvoke(new Action(() =>
                 {

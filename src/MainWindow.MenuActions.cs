@@ -656,8 +656,7 @@ namespace EllaVan
                 {
                     return;
                 }
-                string candidate = args[1];
-                OpenFileExternally(candidate);
+                OpenFileExternally(args[1]);
             }
             catch
             {
@@ -1015,7 +1014,7 @@ namespace EllaVan
             IMAPI2.IStream stream;
             // Opens the file read-only with normal attributes, without creating it, as a COM
             // IStream that IMAPI2 can read.
-            SHCreateStreamOnFileEx(path, 0 /* STGM_READ */, 0x80 /* FILE_ATTRIBUTE_NORMAL */, false, IntPtr.Zero, out stream);
+            SHCreateStreamOnFileEx(path, 0 /* STGM_READ */, FILE_ATTRIBUTE_NORMAL, false, IntPtr.Zero, out stream);
             return stream;
         }
 

@@ -17,22 +17,12 @@ using System.Windows.Documents;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using LibVLCSharp.Shared;
-using MediaColor = System.Windows.Media.Color;
-using MediaImage = System.Windows.Controls.Image;
-using MediaListView = System.Windows.Controls.ListView;
-using MediaListViewItem = System.Windows.Controls.ListViewItem;
-using MediaTextBox = System.Windows.Controls.TextBox;
-using MediaSlider = System.Windows.Controls.Slider;
-using MediaButton = System.Windows.Controls.Button;
-using MediaTextBlock = System.Windows.Controls.TextBlock;
-using MediaWindow = System.Windows.Window;
 using WpfMessageBox = System.Windows.MessageBox;
 using Button = System.Windows.Controls.Button;
 using TextBlock = System.Windows.Controls.TextBlock;
 using Window = System.Windows.Window;
 using WpfMessageBoxButton = System.Windows.MessageBoxButton;
 using WpfMessageBoxImage = System.Windows.MessageBoxImage;
-using WpfMessageBoxResult = System.Windows.MessageBoxResult;
 
 namespace EllaVan
 {
@@ -117,7 +107,7 @@ namespace EllaVan
             Pictures,
             OtherMedia
         }
-        private MainWindow.LibraryCategoryView _currentLibraryView = MainWindow.LibraryCategoryView.Tracks;
+        private LibraryCategoryView _currentLibraryView = LibraryCategoryView.Tracks;
 
         private const string SearchPlaceholder = "Suchen";
 
@@ -1453,7 +1443,7 @@ namespace EllaVan
             if (PlaylistList == null) return;
 
             var pos = e.GetPosition(null);
-            var delta = (Vector)(_playlistDragStart - pos);
+            var delta = _playlistDragStart - pos;
             if (Math.Abs(delta.X) < SystemParameters.MinimumHorizontalDragDistance
                 && Math.Abs(delta.Y) < SystemParameters.MinimumVerticalDragDistance)
                 return;

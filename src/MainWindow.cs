@@ -377,7 +377,7 @@ namespace EllaVan
 
             using (var fs = File.OpenRead(tmp))
             {
-                if (fs.Length < 100 * 1024 || fs.ReadByte() != (int)'M' || fs.ReadByte() != (int)'Z')
+                if (fs.Length < 100 * 1024 || fs.ReadByte() != 'M' || fs.ReadByte() != 'Z')
                     throw new InvalidOperationException("Setup");
             }
             return tmp;

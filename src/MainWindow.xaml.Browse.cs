@@ -24,7 +24,7 @@ namespace EllaVan
         /// </summary>
         private List<MediaItem> BuildAlbumItems()
         {
-            var grouped = _libraryItems
+            return _libraryItems
                 .Where(x => x.MediaType == "Audio")
                 .GroupBy(x => string.IsNullOrWhiteSpace(x.Album) ? I18n.T("unknown_album") : x.Album)
                 .OrderBy(g => g.Key)
@@ -47,8 +47,6 @@ namespace EllaVan
                     };
                 })
                 .ToList();
-
-            return grouped;
         }
 
         /// <summary>
@@ -58,7 +56,7 @@ namespace EllaVan
         /// </summary>
         private List<MediaItem> BuildGenreItems()
         {
-            var grouped = _libraryItems
+            return _libraryItems
                 .Where(x => x.MediaType == "Audio")
                 .GroupBy(x => string.IsNullOrWhiteSpace(x.Genre) ? I18n.T("unknown_genre") : x.Genre)
                 .OrderBy(g => g.Key)
@@ -73,8 +71,6 @@ namespace EllaVan
                     IsCategoryItem = true
                 })
                 .ToList();
-
-            return grouped;
         }
 
         // Rebuilds the center list for the current library view, plus the drill-in level,

@@ -347,7 +347,7 @@ namespace EllaVan
         /// </summary>
         private void Play_Click(object sender, RoutedEventArgs e)
         {
-            if (_libraryItems.Where(x => x.MediaType == "Audio" || x.MediaType == "Video").ToList().Count == 0)
+            if (!_libraryItems.Any(x => x.MediaType == "Audio" || x.MediaType == "Video"))
             {
                 SetStatus(I18n.T("no_playable"));
                 return;

@@ -199,10 +199,10 @@ namespace EllaVan
             bool hasMultiple = _files != null && _files.Count > 1;
 
             if (PrevButton != null)
-                PrevButton.Visibility = hasMultiple ? Visibility.Visible : Visibility.Visible;
+                PrevButton.Visibility = Visibility.Visible;
 
             if (NextButton != null)
-                NextButton.Visibility = hasMultiple ? Visibility.Visible : Visibility.Visible;
+                NextButton.Visibility = Visibility.Visible;
 
             if (!hasMultiple)
             {
