@@ -166,7 +166,7 @@ namespace EllaVan
                 case "dark": light = false; break;
                 default: light = WindowsUsesLightTheme(); break;
             }
-            var new_ = new ResourceDictionary { Source = new Uri(light ? "Theme.Light.xaml" : "Theme.Dark.xaml", UriKind.Relative) };
+            var theme = new ResourceDictionary { Source = new Uri(light ? "Theme.Light.xaml" : "Theme.Dark.xaml", UriKind.Relative) };
             var dicts = Application.Current.Resources.MergedDictionaries;
             // The loop walks backward so RemoveAt does not skip entries. It removes every earlier
             // theme dictionary, so repeated calls never stack them, and the new one is added last
@@ -177,7 +177,7 @@ namespace EllaVan
                 if (src.EndsWith("Theme.Light.xaml") || src.EndsWith("Theme.Dark.xaml"))
                     dicts.RemoveAt(i);
             }
-            dicts.Add(new_);
+            dicts.Add(theme);
         }
 
         // --- COMUNICACIÓN CON LA INSTANCIA YA ABIERTA (named pipes) ---

@@ -274,7 +274,7 @@ namespace EllaVan
             _busy = true;
             // Reset on every run, so SaveIso_Click reads only this run's outcome.
             _lastFailed = false;
-            IsEnabledCore(false);
+            SetControlsEnabled(false);
             Busy.Visibility = Visibility.Visible;
             Busy.IsIndeterminate = true;
             StatusText.Text = I18n.T("dt_working");
@@ -290,7 +290,7 @@ namespace EllaVan
 
             Busy.IsIndeterminate = false;
             Busy.Visibility = Visibility.Collapsed;
-            IsEnabledCore(true);
+            SetControlsEnabled(true);
             _busy = false;
 
             // A failure goes to both the status line and a warning box; success is announced only
@@ -310,7 +310,7 @@ namespace EllaVan
             }
         }
 
-        private void IsEnabledCore(bool on)
+        private void SetControlsEnabled(bool on)
         {
             // Only the tabs and drive list are disabled; Close stays clickable, but Close_Click
             // ignores it while busy.

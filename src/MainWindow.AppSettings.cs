@@ -30,11 +30,11 @@ namespace EllaVan
                         foreach (string line in File.ReadAllLines(FilePath))
                         {
                             if (string.IsNullOrEmpty(line)) continue;
-                            int tab = line.IndexOf('=');
-                            if (tab <= 0) continue;
-                            string key = line.Substring(0, tab);
+                            int sep = line.IndexOf('=');
+                            if (sep <= 0) continue;
+                            string key = line.Substring(0, sep);
                             // Base64 so values can never contain a delimiter that cannot be typed.
-                            string raw = line.Substring(tab + 1);
+                            string raw = line.Substring(sep + 1);
                             try
                             {
                                 // A value set before a late read stays, as it is the newer one.

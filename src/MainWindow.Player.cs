@@ -1137,9 +1137,9 @@ namespace EllaVan
             {
                 // Shuffle follows _shuffleOrder, the order that the queue shows.
                 var order = (_shuffleOrder ?? indexes).Where(indexes.Contains).ToList();
-                int randomIndex = order.Count > 0 ? order[(order.IndexOf(currentIndex) + 1) % order.Count] : indexes[0];
+                int nextIndex = order.Count > 0 ? order[(order.IndexOf(currentIndex) + 1) % order.Count] : indexes[0];
 
-                PlayIndex(randomIndex);
+                PlayIndex(nextIndex);
                 return;
             }
 

@@ -28,7 +28,6 @@ namespace EllaVan
 {
     public partial class MainWindow
     {
-        [StructLayout(LayoutKind.Sequential)]
         private struct FoundFile
         {
             public string Path;
