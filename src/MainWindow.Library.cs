@@ -471,7 +471,7 @@ namespace EllaVan
         /// <summary>
         /// Returns null instead of throwing for any path that cannot be decoded.
         /// </summary>
-        private BitmapImage LoadBitmapFromFile(string path, int px = 300)
+        private BitmapImage LoadBitmapFromFile(string path, int px = CoverLargePx)
         {
             try
             {
@@ -497,7 +497,7 @@ namespace EllaVan
         /// used. Null covers every miss: empty path, no picture, empty picture data or any read
         /// error.
         /// </summary>
-        private BitmapImage GetCoverImage(string path, int px = 300)
+        private BitmapImage GetCoverImage(string path, int px = CoverLargePx)
         {
             try
             {
